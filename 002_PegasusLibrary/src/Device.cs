@@ -311,9 +311,9 @@ namespace Pegasus.Library
             set
             {
                 // X and Y are each cut to one byte before packing, so a coordinate of 300 is
-                // stored as 44; the packed value is X in the low half and Y in the high half, e.g.
-                // (5, 10) becomes 0x000A0005.
-                Internal.Core.SetDeviceOffset(MakeLong((byte)(value.X), (byte)(value.Y)));
+                // stored as 44; the packed value is X in the low byte and Y in the high byte, e.g.
+                // (5, 10) becomes 0x0A05, as the getter reads it.
+                Internal.Core.SetDeviceOffset(MakeWord((byte)(value.X), (byte)(value.Y)));
             }
         }
         /// <summary>

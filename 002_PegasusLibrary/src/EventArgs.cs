@@ -88,3 +88,37 @@ namespace Pegasus.Library
         }
     }
 }
+
+namespace Pegasus.Library
+{
+    /// <summary>
+    /// An EventArgs class to be used when reporting pen down, move, up, hover and button events.
+    /// </summary>
+    public class PenEventArgs : EventArgs
+    {
+        public int X { get; internal set; }
+
+        public int Y { get; internal set; }
+
+        public System.Drawing.Point Location
+        {
+            get { return new System.Drawing.Point(X, Y); }
+        }
+    }
+
+    /// <summary>
+    /// An EventArgs class to be used when reporting a battery status change.
+    /// </summary>
+    public class BatteryStatusEventArgs : EventArgs
+    {
+        public BatteryStatus Status { get; internal set; }
+    }
+
+    /// <summary>
+    /// An EventArgs class to be used when reporting a pen mode change.
+    /// </summary>
+    public class PenModeEventArgs : EventArgs
+    {
+        public PenMode Mode { get; internal set; }
+    }
+}

@@ -302,6 +302,57 @@ namespace Pegasus.Library.Internal
 			}
 		}
 
+		// No device command exists for the obsolete settings below: their values are kept here.
+		private static DevicePosition DevicePosition = DevicePosition.Top;
+		private static uint DeviceOffset = 0;
+		private static uint DeviceAngle = 0;
+		private static uint MouseResolution = 100;
+
+		internal static bool IsOrientationSupported()
+		{
+			return false;
+		}
+
+		internal static DevicePosition GetDevicePosition()
+		{
+			return DevicePosition;
+		}
+
+		internal static void SetDevicePosition(DevicePosition value)
+		{
+			DevicePosition = value;
+		}
+
+		internal static uint GetDeviceOffset()
+		{
+			return DeviceOffset;
+		}
+
+		internal static void SetDeviceOffset(uint value)
+		{
+			DeviceOffset = value;
+		}
+
+		internal static uint GetDeviceAngle()
+		{
+			return DeviceAngle;
+		}
+
+		internal static void SetDeviceAngle(uint value)
+		{
+			DeviceAngle = value;
+		}
+
+		internal static uint GetMouseResolution()
+		{
+			return MouseResolution;
+		}
+
+		internal static void SetMouseResolution(uint value)
+		{
+			MouseResolution = value;
+		}
+
 		#endregion
 		#region Fire Event Methods
 
