@@ -51,7 +51,8 @@ namespace RenreNia
 
             setPictureBoxSize(pictureBoxSize);
 
-            myAppName = Path.GetFileName(Process.GetCurrentProcess().MainModule.FileName);
+            // The program's own file, not the process's: under Mono that is the runtime.
+            myAppName = Path.GetFileName(Application.ExecutablePath);
             calibrationAppPath = getExeFileName(Application.StartupPath);
 
             currentOS = myOS.CurrentOS;
