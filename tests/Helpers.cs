@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Pegasus.Components;
@@ -18,6 +19,11 @@ namespace Tests
     /// </summary>
     public static class Ui
     {
+        /// <summary>
+        /// Exceptions that reached the UI thread's message loop.
+        /// </summary>
+        public static readonly ConcurrentQueue<Exception> Errors = new ConcurrentQueue<Exception>();
+
         private static readonly Form host = Start();
 
         private static Form Start()
@@ -26,6 +32,7 @@ namespace Tests
             ManualResetEvent ready = new ManualResetEvent(false);
             Thread thread = new Thread(() =>
             {
+                Application.ThreadException += (s, e) => Errors.Enqueue(e.Exception);
                 form = new Form();
                 IntPtr handle = form.Handle;
                 ready.Set();
@@ -54,6 +61,32 @@ namespace Tests
         }
 
         /// <summary>
+        /// Queues action on the UI thread without waiting, for what opens a modal window.
+        /// </summary>
+        public static void Post(Action action)
+        {
+            host.BeginInvoke(action);
+        }
+
+        /// <summary>
+        /// Waits for an open form of type T.
+        /// </summary>
+        public static T Open<T>(Func<T, bool> which = null) where T : Form
+        {
+            T form = null;
+            Waiting(() => (form = Run(() => Application.OpenForms.OfType<T>().FirstOrDefault(which ?? (f => true)))) != null);
+            return form;
+        }
+
+        /// <summary>
+        /// Clicks the button of form whose text is given, on the UI thread.
+        /// </summary>
+        public static void Click(Form form, string text)
+        {
+            Run(() => form.Controls.OfType<Button>().First(b => b.Text == text).PerformClick());
+        }
+
+        /// <summary>
         /// Waits until condition holds, failing after the time given.
         /// </summary>
         public static void Waiting(Func<bool> condition, int milliseconds = 15000)
@@ -61,7 +94,7 @@ namespace Tests
             Stopwatch watch = Stopwatch.StartNew();
             while (!condition())
             {
-                Assert.True(watch.ElapsedMilliseconds < milliseconds, "timed out");
+                Assert.True(watch.ElapsedMilliseconds < milliseconds, "timed out; UI errors: " + string.Join("; ", Errors));
                 Thread.Sleep(20);
             }
         }
@@ -80,7 +113,7 @@ namespace Tests
         {
             get
             {
-                string dir = AppDomain.CurrentDomain.BaseDirectory;
+                string dir = Path.GetDirectoryName(typeof(PenStandIn).Assembly.Location);
                 while (!File.Exists(Path.Combine(dir, "stubs/pen/pen.py")))
                 {
                     dir = Path.GetDirectoryName(dir);

@@ -61,6 +61,21 @@ namespace Tests.PegasusLibrary
         }
 
         [Fact]
+        public void PenEventsReachTheUiThreadInTheOrderOfThePackets()
+        {
+            Core.ParsePacket(Packet(0x40, 0x01, 0, 0));
+            for (int x = 1; x <= 300; x++)
+            {
+                Core.ParsePacket(Packet(0x40, 0x01, x, 0));
+            }
+            Assert.Equal("down 0 0", Next());
+            for (int x = 1; x <= 300; x++)
+            {
+                Assert.Equal("move " + x + " 0", Next());
+            }
+        }
+
+        [Fact]
         public void ReplyScannerTakesSeveralPacketsInOneReportAndDropsASplitReply()
         {
             SpecifiedUSBDevice device = (SpecifiedUSBDevice)Activator.CreateInstance(typeof(SpecifiedUSBDevice), true);

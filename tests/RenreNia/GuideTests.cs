@@ -98,7 +98,7 @@ namespace Tests.RenreNia
         {
             string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "User Guide");
             Directory.CreateDirectory(folder);
-            string bin = AppDomain.CurrentDomain.BaseDirectory;
+            string bin = Path.GetDirectoryName(typeof(GuideTests).Assembly.Location);
             foreach (string file in Directory.GetFiles(bin, "RenreNia.exe*"))
                 File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
             foreach (string file in Directory.GetFiles(bin, "System.*.dll"))

@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -28,22 +29,34 @@ namespace Pegasus.Library.Internal
 
     /// <summary>
     /// A form that is never shown. Its handle is made on the thread that first uses Core, the UI
-    /// thread, so posted messages reach Core.ProcessMsesages there.
+    /// thread, so posted messages reach Core.ProcessMsesages there, in the order they were posted.
     /// </summary>
     internal class UserMessageLoopForm : Form
     {
+        private readonly ConcurrentQueue<Message> messages = new ConcurrentQueue<Message>();
+
         public UserMessageLoopForm()
         {
             CreateHandle();
         }
 
+        /// <summary>
+        /// Queues the message for the UI thread. Mono may run BeginInvoke calls out of order, so
+        /// each one takes whatever is queued, oldest first.
+        /// </summary>
         public void PostMessage(int msg, int wParam, int lParam)
         {
-            BeginInvoke((MethodInvoker)delegate
+            messages.Enqueue(Message.Create(Handle, msg, (System.IntPtr)wParam, (System.IntPtr)lParam));
+            BeginInvoke((MethodInvoker)DispatchMessages);
+        }
+
+        private void DispatchMessages()
+        {
+            Message m;
+            while (messages.TryDequeue(out m))
             {
-                Message m = Message.Create(Handle, msg, (System.IntPtr)wParam, (System.IntPtr)lParam);
                 WndProc(ref m);
-            });
+            }
         }
 
         protected override void WndProc(ref Message m)
