@@ -5,7 +5,7 @@ namespace PhotoSketcher
 {
     /// <summary>
     /// Texts by key, read from a file of "key=text" lines; "\n" in a text is a line break. A key
-    /// that the file lacks reads as the key itself.
+    /// that the file lacks, or that no file gave, reads as the key itself.
     /// </summary>
     public class StringList
     {
@@ -13,6 +13,10 @@ namespace PhotoSketcher
 
         public void LoadFromFile(string FileName)
         {
+            if (!File.Exists(FileName))
+            {
+                return;
+            }
             foreach (string line in File.ReadAllLines(FileName))
             {
                 int separator = line.IndexOf('=');
