@@ -32,10 +32,14 @@ namespace Tests.FreeTouch
 
         public static void SaveCalibration(float m11, float m12, float m21, float m22, float tx, float ty)
         {
-            Settings s = Settings.Default;
-            s.Language = "English";
-            s.m11 = m11; s.m12 = m12; s.m21 = m21; s.m22 = m22; s.Tx = tx; s.Ty = ty;
-            s.Save();
+            // Settings are read and written on the UI thread, where the program saves them.
+            Ui.Run(() =>
+            {
+                Settings s = Settings.Default;
+                s.Language = "English";
+                s.m11 = m11; s.m12 = m12; s.m21 = m21; s.m22 = m22; s.Tx = tx; s.Ty = ty;
+                s.Save();
+            });
         }
 
         public T Field<T>(string name)
@@ -147,7 +151,7 @@ namespace Tests.FreeTouch
                 Stroke(pen, 30000, 30000);
                 Ui.Open<UnitResetProgress>();
                 // The values are saved once the progress window is gone.
-                Ui.Waiting(() => { Settings.Default.Reload(); return Settings.Default.m11 != 1; }, 10000);
+                Ui.Waiting(() => Ui.Run(() => { Settings.Default.Reload(); return Settings.Default.m11 != 1; }), 10000);
                 Settings s = Settings.Default;
                 pen.Expect("calibration CA " + (int)(s.m11 * 10000));
                 Matrix penToScreen = new Matrix(s.m11, s.m12, s.m21, s.m22, s.Tx, s.Ty);
@@ -255,7 +259,8 @@ namespace Tests.FreeTouch
                 Settings.Default.Tx = 9;
                 tray.Click("MenuPreferences");
                 Ui.Click(Ui.Open<frmPreferences>(), "OK");
-                Settings.Default.Reload();
+                Ui.Waiting(() => Ui.Run(() => !Application.OpenForms.OfType<frmPreferences>().Any()));
+                Ui.Run(() => Settings.Default.Reload());
                 Assert.Equal(9f, Settings.Default.Tx);
 
                 tray.Click("toolStripMenuItem1");

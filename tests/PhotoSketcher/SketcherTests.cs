@@ -6,6 +6,8 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using PhotoSketcher;
+using ColorPalette = PhotoSketcher.ColorPalette;
+using Properties = PhotoSketcher.Properties;
 using Xunit;
 
 namespace Tests.PhotoSketcher
@@ -69,7 +71,11 @@ namespace Tests.PhotoSketcher
                 foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray()) open.Close();
             });
             Common.Changed = false;
-            Ui.Run(() => Form.Dispose());
+            Ui.Run(() =>
+            {
+                foreach (Form open in Application.OpenForms.OfType<FoundNotetakerDialog>().ToArray()) open.Close();
+                Form.Dispose();
+            });
             Common.Strokes = new Strokes();
             Common.UndoRedo.ClearAllStacks();
             Common.FileNameArgument = null;
@@ -104,6 +110,7 @@ namespace Tests.PhotoSketcher
             using (Sketcher sketcher = new Sketcher())
             {
                 Ui.Waiting(() => Common.PenIsConnected);
+                Ui.Run(() => Common.PenColor = Color.Black);
                 Point center = Ui.Run(() =>
                 {
                     PictureBox picture = sketcher.Field<PictureBox>("MainPictureBox");
@@ -183,6 +190,111 @@ namespace Tests.PhotoSketcher
                 Ui.Waiting(() => Ui.Run(() => !Application.OpenForms.OfType<SaveDontSaveDialog>().Any()));
                 Assert.False(Ui.Run(() => sketcher.Form.IsDisposed));
                 Assert.Single(Common.Strokes);
+            }
+        }
+
+        [Fact]
+        public void DroppedPhotoIsOpened()
+        {
+            using (Sketcher sketcher = new Sketcher())
+            {
+                string other = Sketcher.MakePhoto(200, 100);
+                DataObject data = new DataObject(DataFormats.FileDrop, new[] { other });
+                Ui.Run(() => Common.ExternalFile_DragDrop(null, new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy)));
+                Ui.Waiting(() => Common.MainFileName == other);
+                Assert.Equal(200, Ui.Run(() => sketcher.Form.MainImage.Width));
+            }
+        }
+
+        [Fact]
+        public void PenConnectAndDisconnectSetTheLedTooltipAndDrawingControls()
+        {
+            typeof(FoundNotetakerDialog).GetField("shown", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+            using (PenStandIn pen = new PenStandIn())
+            using (Sketcher sketcher = new Sketcher())
+            {
+                Ui.Waiting(() => Ui.Run(() => sketcher.Field<PictureBox>("LedPictureBox").Enabled));
+                Ui.Open<FoundNotetakerDialog>();
+                Ui.Run(() =>
+                {
+                    string tip = sketcher.Field<ToolTip>("ToolTips").GetToolTip(sketcher.Field<PictureBox>("LedPictureBox"));
+                    Assert.Contains("Product ID:10", tip);
+                    Assert.Contains("Firmware Version:1.7", tip);
+                    Assert.True(sketcher.Field<PenPictureBox>("btnPen").Enabled);
+                });
+                pen.Send("unplug");
+                Ui.Waiting(() => Ui.Run(() => !sketcher.Field<PictureBox>("LedPictureBox").Enabled));
+                Assert.False(Ui.Run(() => sketcher.Field<PenPictureBox>("btnPallete").Enabled));
+            }
+        }
+
+        [Fact]
+        public void PaletteSetsColourFromItsBoxesAndImageAndWidthAndKeepsThem()
+        {
+            using (PenStandIn pen = new PenStandIn())
+            using (Sketcher sketcher = new Sketcher())
+            {
+                Ui.Waiting(() => Common.PenIsConnected);
+                Ui.Post(() => sketcher.Call("btnPallete_Click", null, EventArgs.Empty));
+                ColorPalette palette = Ui.Open<ColorPalette>();
+                Ui.Run(() =>
+                {
+                    MethodInfo colorBox = typeof(ColorPalette).GetMethod("ColorBox_Click", BindingFlags.Instance | BindingFlags.NonPublic);
+                    colorBox.Invoke(palette, new object[] { typeof(ColorPalette).GetField("ColorBox1", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(palette), EventArgs.Empty });
+                    Assert.Equal(Color.FromArgb(255, 235, 28, 35).ToArgb(), Properties.Settings.Default.PenColor);
+
+                    typeof(ColorPalette).GetMethod("penPictureBox1_MouseDown", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .Invoke(palette, new object[] { null, new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
+                    Assert.Equal(Color.FromArgb(0xD3, 0xD3, 0xD3), Common.PenColor);
+
+                    PenPictureBox width4 = (PenPictureBox)typeof(ColorPalette).GetField("WidthBox4", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(palette);
+                    width4.OnMouseClick(new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0));
+                    Assert.Equal(4, Common.PenWidth);
+                    Assert.Equal(4, Properties.Settings.Default.PenWidth);
+                    palette.Close();
+                });
+            }
+        }
+
+        [Fact]
+        public void CKeyOpensThePenActionsWindowWhichSetsTheWidth()
+        {
+            using (Sketcher sketcher = new Sketcher())
+            {
+                Ui.Post(() => sketcher.Call("MainForm_KeyDown", sketcher.Form, new KeyEventArgs(Keys.C)));
+                PenActionsForm actions = Ui.Open<PenActionsForm>();
+                Ui.Run(() => actions.Controls.OfType<PenPictureBox>().Single(b => (int)b.Tag == 5).OnMouseClick(new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0)));
+                Ui.Waiting(() => Common.PenWidth == 5);
+            }
+        }
+
+        [Fact]
+        public void EraserButtonTogglesWithThePenButtonAndEraserStrokesClearInk()
+        {
+            using (Sketcher sketcher = new Sketcher())
+            {
+                Ui.Run(() =>
+                {
+                    sketcher.Call("btnEraser_Click", null, EventArgs.Empty);
+                    Assert.True(Common.EraserMode);
+                    Assert.True(sketcher.Field<PenPictureBox>("btnPen").Visible);
+                    Assert.False(sketcher.Field<PenPictureBox>("btnEraser").Visible);
+
+                    Common.AddNewStroke(Sketcher.Line(50, 150, 350, 150));
+                    Stroke eraser = Sketcher.Line(150, 150, 250, 150);
+                    eraser.Eraser = true;
+                    Common.AddNewStroke(eraser);
+                    sketcher.Form.UpdateLayeredBitmap();
+                    PictureBox picture = sketcher.Field<PictureBox>("MainPictureBox");
+                    Bitmap look = (Bitmap)sketcher.Form.BackgroundImage;
+                    int y = picture.Top + (int)(150 * Common.Zoom);
+                    Assert.True(look.GetPixel(picture.Left + (int)(100 * Common.Zoom), y).GetBrightness() < 0.5f);
+                    Assert.True(look.GetPixel(picture.Left + (int)(200 * Common.Zoom), y).GetBrightness() > 0.9f);
+
+                    sketcher.Call("btnPen_Click", null, EventArgs.Empty);
+                    Assert.False(Common.EraserMode);
+                    Assert.True(sketcher.Field<PenPictureBox>("btnEraser").Visible);
+                });
             }
         }
 
