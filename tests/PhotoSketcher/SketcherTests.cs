@@ -136,6 +136,27 @@ namespace Tests.PhotoSketcher
         }
 
         [Fact]
+        public void PenHoverShowsAButtonsHoverImageAndATapPressesIt()
+        {
+            using (PenStandIn pen = new PenStandIn())
+            using (Sketcher sketcher = new Sketcher())
+            {
+                Ui.Waiting(() => Common.PenIsConnected);
+                Ui.Run(() => Common.AddNewStroke(Sketcher.Line(10, 10, 100, 100)));
+                PenPictureBox undo = Ui.Run(() => sketcher.Field<PenPictureBox>("btnUndo"));
+                float unit = 9400f / Ui.Run(() => sketcher.Form.Width);
+                Point center = Ui.Run(() => new Point(undo.Left + undo.Width / 2, undo.Top + undo.Height / 2));
+                int penX = (int)(center.X * unit) - 4700, penY = (int)(center.Y * unit) + 2000;
+
+                pen.Send("hover " + penX + " " + penY);
+                Ui.Waiting(() => Ui.Run(() => undo.Image == undo.ImageHover));
+                pen.Send("down " + penX + " " + penY);
+                pen.Send("up");
+                Ui.Waiting(() => Common.Strokes.Count == 0);
+            }
+        }
+
+        [Fact]
         public void UndoAndRedoFollowTheStacksAndANewStrokeDropsRedo()
         {
             using (Sketcher sketcher = new Sketcher())
@@ -191,6 +212,31 @@ namespace Tests.PhotoSketcher
                 Assert.False(Ui.Run(() => sketcher.Form.IsDisposed));
                 Assert.Single(Common.Strokes);
             }
+        }
+
+        [Fact]
+        public void OpenAndTheFirstSaveAskThroughTheirDialogsAndCancelKeepsThePhoto()
+        {
+            using (Sketcher sketcher = new Sketcher())
+            {
+                Ui.Run(() => Common.AddNewStroke(Sketcher.Line(10, 10, 100, 100)));
+                Ui.Post(() => sketcher.Call("MainForm_KeyDown", sketcher.Form, new KeyEventArgs(Keys.Control | Keys.S)));
+                Form save = Ui.Open<Form>(FileDialog);
+                Ui.Run(() => save.DialogResult = DialogResult.Cancel);
+                Ui.Waiting(() => Ui.Run(() => !save.Visible));
+                Assert.True(Common.Changed);
+
+                Ui.Post(() => sketcher.Call("btnOpen_Click", null, EventArgs.Empty));
+                Form open = Ui.Open<Form>(FileDialog);
+                Ui.Run(() => open.DialogResult = DialogResult.Cancel);
+                Ui.Waiting(() => Ui.Run(() => !open.Visible));
+                Assert.Equal(sketcher.Photo, Common.MainFileName);
+            }
+        }
+
+        private static bool FileDialog(Form form)
+        {
+            return form.Modal && form.GetType().FullName.Contains("CommonDialog");
         }
 
         [Fact]
