@@ -1,4 +1,5 @@
 using System;
+using System.CodeDom.Compiler;
 using System.Collections.Concurrent;
 using System.ComponentModel;
 using System.Diagnostics;
@@ -76,6 +77,37 @@ namespace Tests
             T form = null;
             Waiting(() => (form = Run(() => Application.OpenForms.OfType<T>().FirstOrDefault(which ?? (f => true)))) != null);
             return form;
+        }
+
+        /// <summary>
+        /// Closes the modal windows a test left open, on the UI thread.
+        /// </summary>
+        public static void CloseModalForms()
+        {
+            Run(() =>
+            {
+                foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray()) open.Close();
+            });
+        }
+
+        /// <summary>
+        /// Sends mouse and key input to the X screen.
+        /// </summary>
+        public static void XDoTool(string arguments)
+        {
+            using (Process tool = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false }))
+            {
+                tool.WaitForExit();
+            }
+        }
+
+        /// <summary>
+        /// Compiles a small C# program to the .exe path given.
+        /// </summary>
+        public static void CompileProgram(string exe, string source)
+        {
+            CompilerParameters parameters = new CompilerParameters { GenerateExecutable = true, OutputAssembly = exe };
+            Assert.Empty(CodeDomProvider.CreateProvider("CSharp").CompileAssemblyFromSource(parameters, source).Errors);
         }
 
         /// <summary>

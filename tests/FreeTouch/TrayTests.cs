@@ -1,5 +1,4 @@
 using System;
-using System.CodeDom.Compiler;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.IO;
@@ -68,10 +67,7 @@ namespace Tests.FreeTouch
 
         public void Dispose()
         {
-            Ui.Run(() =>
-            {
-                foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray()) open.Close();
-            });
+            Ui.CloseModalForms();
             Ui.Run(() => Form.Dispose());
         }
     }
@@ -177,10 +173,8 @@ namespace Tests.FreeTouch
             string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "User Guide");
             Directory.CreateDirectory(folder);
             string guide = Path.Combine(folder, "RenreNia.exe");
-            CompilerParameters parameters = new CompilerParameters { GenerateExecutable = true, OutputAssembly = guide };
-            CompilerResults compiled = CodeDomProvider.CreateProvider("CSharp").CompileAssemblyFromSource(parameters,
+            Ui.CompileProgram(guide,
                 "class P { static int Main(string[] a) { System.IO.File.WriteAllText(@\"" + folder + "/args\", a[0]); return 1; } }");
-            Assert.Empty(compiled.Errors);
             using (PenStandIn pen = Tray.Pen())
             using (Tray tray = new Tray())
             {

@@ -140,10 +140,10 @@ namespace Tests.PhotoSketcher
                 try
                 {
                     System.Threading.Thread.Sleep(5000);
-                    XDoTool("mousemove " + button.X + " " + button.Y);
-                    XDoTool("click 1");
+                    Ui.XDoTool("mousemove " + button.X + " " + button.Y);
+                    Ui.XDoTool("click 1");
                     Ui.Waiting(() => Directory.Exists(outbox) && Directory.GetFiles(outbox, "*.eml").Length == 1);
-                    XDoTool("keydown ctrl click 1 keyup ctrl");
+                    Ui.XDoTool("keydown ctrl click 1 keyup ctrl");
                     Ui.Waiting(() => Directory.GetFiles(outbox, "*.eml").Length == 2);
                 }
                 finally
@@ -156,14 +156,6 @@ namespace Tests.PhotoSketcher
             Assert.Contains("filename=\"photo.jpg\"", messages[0]);
             Assert.Contains("X-Show-Before-Sending: no", messages[0]);
             Assert.Contains("X-Show-Before-Sending: yes", messages[1]);
-        }
-
-        private static void XDoTool(string arguments)
-        {
-            using (Process tool = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false }))
-            {
-                tool.WaitForExit();
-            }
         }
 
         [Fact]

@@ -66,10 +66,7 @@ namespace Tests.PhotoSketcher
 
         public void Dispose()
         {
-            Ui.Run(() =>
-            {
-                foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray()) open.Close();
-            });
+            Ui.CloseModalForms();
             Common.Changed = false;
             Ui.Run(() =>
             {

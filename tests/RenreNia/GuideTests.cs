@@ -1,5 +1,4 @@
 using System;
-using System.CodeDom.Compiler;
 using System.Diagnostics;
 using System.Drawing;
 using System.Globalization;
@@ -103,10 +102,8 @@ namespace Tests.RenreNia
                 File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
             foreach (string file in Directory.GetFiles(bin, "System.*.dll"))
                 File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
-            CompilerParameters parameters = new CompilerParameters { GenerateExecutable = true, OutputAssembly = Path.Combine(folder, "Calibrator.exe") };
-            CompilerResults compiled = CodeDomProvider.CreateProvider("CSharp").CompileAssemblyFromSource(parameters,
+            Ui.CompileProgram(Path.Combine(folder, "Calibrator.exe"),
                 "class P { static void Main() { System.IO.File.WriteAllText(\"" + Path.Combine(folder, "started") + "\", \"\"); } }");
-            Assert.Empty(compiled.Errors);
 
             ProcessStartInfo info = new ProcessStartInfo("mono", "RenreNia.exe") { WorkingDirectory = folder, UseShellExecute = false };
             using (Process guide = Process.Start(info))
@@ -115,9 +112,9 @@ namespace Tests.RenreNia
                 Thread.Sleep(4000);
                 // The picture box sits 12 pixels in; Calibrate is at 57% to 77% across, 39% to 53% down.
                 string x = (12 + screen.Width * 67 / 100).ToString(), y = (12 + screen.Height * 46 / 100).ToString();
-                XDoTool("mousemove " + x + " " + y);
-                XDoTool("key --delay 100 Right Right Right Right Right Right Right Right Right");
-                XDoTool("click 1");
+                Ui.XDoTool("mousemove " + x + " " + y);
+                Ui.XDoTool("key --delay 100 Right Right Right Right Right Right Right Right Right");
+                Ui.XDoTool("click 1");
                 Assert.True(guide.WaitForExit(10000));
                 Assert.Equal(0, guide.ExitCode);
             }
@@ -182,12 +179,5 @@ namespace Tests.RenreNia
             typeof(Form1).GetMethod("ProcessCmdKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { msg, key });
         }
 
-        private static void XDoTool(string arguments)
-        {
-            using (Process tool = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false }))
-            {
-                tool.WaitForExit();
-            }
-        }
     }
 }
