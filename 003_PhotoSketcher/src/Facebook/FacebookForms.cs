@@ -114,18 +114,10 @@ namespace Facebook
     /// <summary>
     /// Shown while the photo goes up to Facebook.
     /// </summary>
-    public class FacebookProgressBar : Form
+    public class FacebookProgressBar : PhotoSketcher.UploadProgressBar
     {
-        public FacebookProgressBar()
+        public FacebookProgressBar() : base("Facebook")
         {
-            Text = "Facebook";
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            StartPosition = FormStartPosition.CenterScreen;
-            ControlBox = false;
-            ShowInTaskbar = false;
-            ClientSize = new Size(320, 70);
-            Controls.Add(new Label { Text = "Uploading to Facebook...", Location = new Point(12, 12), Size = new Size(296, 20) });
-            Controls.Add(new ProgressBar { Style = ProgressBarStyle.Marquee, Location = new Point(12, 38), Size = new Size(296, 20) });
         }
     }
 }

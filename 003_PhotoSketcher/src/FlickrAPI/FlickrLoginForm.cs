@@ -69,18 +69,10 @@ namespace FlickrAPI
     /// <summary>
     /// Shown while the photo goes up to Flickr.
     /// </summary>
-    public class FlickrProgressBar : Form
+    public class FlickrProgressBar : PhotoSketcher.UploadProgressBar
     {
-        public FlickrProgressBar()
+        public FlickrProgressBar() : base("Flickr")
         {
-            Text = "Flickr";
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            StartPosition = FormStartPosition.CenterScreen;
-            ControlBox = false;
-            ShowInTaskbar = false;
-            ClientSize = new Size(320, 70);
-            Controls.Add(new Label { Text = "Uploading to Flickr...", Location = new Point(12, 12), Size = new Size(296, 20) });
-            Controls.Add(new ProgressBar { Style = ProgressBarStyle.Marquee, Location = new Point(12, 38), Size = new Size(296, 20) });
         }
     }
 }
