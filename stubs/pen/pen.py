@@ -149,7 +149,9 @@ class Pen:
     def line(self, words):
         verb, args = words[0], words[1:]
         if verb in ("down", "move", "hover"):
-            self.x, self.y = int(args[0]), int(args[1])
+            x, y = int(args[0]), int(args[1])
+            struct.pack("<hh", x, y)  # a position out of range is refused before it is kept
+            self.x, self.y = x, y
             self.contact, self.hover = verb != "hover", verb == "hover"
             self.packet()
         elif verb == "up":
@@ -182,7 +184,10 @@ def main():
     pen.plug()
     for line in sys.stdin:
         if line.split():
-            pen.line(line.split())
+            try:
+                pen.line(line.split())
+            except (IndexError, ValueError, struct.error):
+                pen.log("did not understand: " + line.strip())
     # Stdin is done: the pen stays plugged in until the stand-in is stopped.
     threading.Event().wait()
 

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Concurrent;
 using System.Drawing.Drawing2D;
 using System.Threading;
+using System.Drawing;
+using System.Windows.Forms;
 using Pegasus.Library;
 using Xunit;
 
@@ -32,6 +34,12 @@ namespace Tests.PegasusLibrary
 
                 standIn.Send("plug");
                 Assert.Equal("connect" + ui, Next(events));
+
+                Ui.Run(() => form.Pen.Enabled = false);
+                Ui.Run(() => form.Pen.Enabled = true);
+                Assert.Equal("connect" + ui, Next(events));
+                Ui.Run(() => form.Pen.SendOSCommand(3));
+                standIn.Expect("os 3");
             }
         }
 
@@ -82,6 +90,7 @@ namespace Tests.PegasusLibrary
             {
                 pen.OnConnect += (s, e) => events.Add("connect");
                 pen.OnRawDataReceived += (s, e) => events.Add("raw" + e);
+                pen.OnPenUp += (s, e) => events.Add("up");
             }))
             {
                 Assert.Equal("connect", Next(events));
@@ -110,8 +119,8 @@ namespace Tests.PegasusLibrary
                     Assert.True(device.MouseEmulation);
                     device.DeviceAngle = 12.5f;
                     Assert.Equal(12.5f, device.DeviceAngle);
-                    device.DeviceOffset = new System.Drawing.Point(5, 10);
-                    Assert.Equal(new System.Drawing.Point(5, 10), device.DeviceOffset);
+                    device.DeviceOffset = new Point(5, 10);
+                    Assert.Equal(new Point(5, 10), device.DeviceOffset);
                     device.MouseResolution = 150;
                     Assert.Equal(150u, device.MouseResolution);
                     device.DevicePosition = DevicePosition.Left;
@@ -135,6 +144,16 @@ namespace Tests.PegasusLibrary
                 Assert.StartsWith("raw 00 40 01 01 00 02 00 00", Next(events));
                 Ui.Run(() => device.RawMode = false);
                 Assert.Equal("raw mode off", After(standIn.Expect("99")));
+
+                // Mouse emulation (left on above) moves the pointer by the pen's motion.
+                Ui.Run(() => Cursor.Position = new Point(200, 200));
+                foreach (string line in new[] { "down 100 100", "move 110 105", "up" }) standIn.Send(line);
+                Assert.Equal("up", Next(events));
+                Assert.Equal(new Point(210, 205), Ui.Run(() => Cursor.Position));
+                Ui.Run(() => device.MouseEmulation = false);
+                foreach (string line in new[] { "down 100 100", "move 150 150", "up" }) standIn.Send(line);
+                Assert.Equal("up", Next(events));
+                Assert.Equal(new Point(210, 205), Ui.Run(() => Cursor.Position));
             }
         }
 

@@ -949,6 +949,7 @@ namespace Pegasus.Library.Internal
 				// closes the stroke with PenUp.
 				NextHoverIsPenUp = true;
 
+				MouseEmulator.PenContact(x, y, NextMoveIsPenDown);
 				if (NextMoveIsPenDown)
 				{
 					AsyncCallEvent(PenActions.PenDown, x, y);

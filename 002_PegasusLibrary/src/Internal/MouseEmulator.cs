@@ -5,11 +5,26 @@ using System.Windows.Forms;
 namespace Pegasus.Library.Internal
 {
     /// <summary>
-    /// Holds the mouse emulation setting of the device.
+    /// Holds the mouse emulation setting of the device. While it is on, the pen in contact moves
+    /// the system cursor by its own motion, as a mouse moves it.
     /// </summary>
     internal static class MouseEmulator
     {
+        private static Point last;
+
         public static bool Enabled { get; set; }
+
+        /// <summary>
+        /// A pen down only marks where the motion starts; each move after it moves the cursor.
+        /// </summary>
+        public static void PenContact(int x, int y, bool penDown)
+        {
+            if (Enabled && !penDown)
+            {
+                Mouse.MouseMove(x - last.X, y - last.Y, true);
+            }
+            last = new Point(x, y);
+        }
     }
 
     /// <summary>

@@ -35,7 +35,13 @@ namespace Pegasus.Library.Internal
                 {
                     pollTimer = new Timer(Poll, null, PollInterval, Timeout.Infinite);
                 }
-                return SpecifiedDevice != null || Attach(id);
+                if (SpecifiedDevice != null)
+                {
+                    // The device already held is announced again, so that a pen enabled anew connects.
+                    Announce();
+                    return true;
+                }
+                return Attach(id);
             }
         }
 
@@ -48,11 +54,16 @@ namespace Pegasus.Library.Internal
             }
             SpecifiedDevice = device;
             device.DeviceRemoved += Device_Removed;
+            Announce();
+            return true;
+        }
+
+        private void Announce()
+        {
             if (OnSpecifiedDeviceArrived != null)
             {
                 OnSpecifiedDeviceArrived(this, EventArgs.Empty);
             }
-            return true;
         }
 
         private void Poll(object state)
