@@ -21,7 +21,7 @@ namespace FreeTouch
             ClientSize = new Size(320, 120);
 
             Label product = new Label { Text = Application.ProductName + " " + Application.ProductVersion, Location = new Point(12, 12), Size = new Size(296, 20) };
-            Label firmware = new Label { Name = "labelFirmware", Text = (chinese ? "固件版本: " : "Firmware version: ") + firmwareVersion, Location = new Point(12, 40), Size = new Size(296, 20) };
+            Label firmware = new Label { Name = "labelFirmware", Text = (chinese ? "固件版本: " : "Firmware version: ") + firmwareVersion, Location = new Point(12, 40), Size = new Size(296, 40) };
             Button ok = new Button { Text = chinese ? "确定" : "OK", DialogResult = DialogResult.OK, Location = new Point(233, 85) };
             Controls.Add(product);
             Controls.Add(firmware);

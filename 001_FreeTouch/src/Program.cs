@@ -7,14 +7,17 @@ namespace FreeTouch
     {
         /// <summary>
         /// The main entry point for the application. Any argument forces calibration on the first
-        /// connect.
+        /// connect. The main form is never shown (Mono does not honour its TransparencyKey): only
+        /// the tray icon shows, and the program ends when Exit closes the form.
         /// </summary>
         [STAThread]
         static void Main(string[] args)
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            Application.Run(new frmMain(args.Length > 0));
+            frmMain main = new frmMain(args.Length > 0);
+            main.Disposed += delegate { Application.ExitThread(); };
+            Application.Run();
         }
     }
 }

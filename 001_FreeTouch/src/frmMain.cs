@@ -136,6 +136,9 @@ namespace FreeTouch
 			// Required for Windows Form Designer support
 			//
 			InitializeComponent();
+			// Mono's NotifyIcon(IContainer) leaves the container alone: added here, the icon
+			// leaves the tray when the form is disposed.
+			components.Add(notifyIcon);
 			if (Properties.Settings.Default.Language == "Chinese")
 			{
 				CloseConfirmation = "确认要退出触控笔程序吗 ?";
@@ -340,7 +343,7 @@ namespace FreeTouch
 
 		/// <summary>
 		/// Maps the major/minor version to the isWin* codes: 5.x gives XP, 6.0 Vista, 6.1 Win7, 6.2
-		/// Win8. Any other version stays 0xFF.
+		/// Win8. Any other version, or a platform other than Windows NT, stays 0xFF.
 		/// </summary>
 		private byte getOSVersion()
 		{
@@ -349,6 +352,8 @@ namespace FreeTouch
 			try
 			{
 				osInfo = System.Environment.OSVersion;
+				if (osInfo.Platform != PlatformID.Win32NT)
+					return OSVersion;
 				Version osVersion = osInfo.Version;
 				int versionMajor = osVersion.Major;
 				switch (versionMajor)
@@ -667,6 +672,8 @@ namespace FreeTouch
 		}
 		private void MenuUserGuide_Click(object sender, EventArgs e)
 		{
+			// The closing menu lets the pointer go first; until then the guide would get no click.
+			Application.DoEvents();
 			string filePath = getExeFileName(Application.StartupPath);
 			runUserGuideApp(filePath);
 		}

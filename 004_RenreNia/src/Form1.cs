@@ -41,7 +41,11 @@ namespace RenreNia
         private Rectangle watchAgainButtonRect;
         private Rectangle calibrateButtonRect;
 
-        public Form1()
+        /// <summary>
+        /// The language FreeTouch hands the guide picks the slides: "Chinese" the Chinese ones,
+        /// another the English ones. With none, the system locale decides.
+        /// </summary>
+        public Form1(string language = null)
         {
             InitializeComponent();
 
@@ -57,7 +61,7 @@ namespace RenreNia
 
             currentOS = myOS.CurrentOS;
             osName = myOS.OSName;
-            systemLocaleIsChinese = myOS.SystemLocaleIsChinese;
+            systemLocaleIsChinese = language == null ? myOS.SystemLocaleIsChinese : language == "Chinese";
 
             loadImagesFromResources(systemLocaleIsChinese);
             // The picture box is sized to the full screen first, because scaling reads its width

@@ -15,7 +15,7 @@ namespace RenreNia
             // effect.
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            Application.Run(new Form1());
+            Application.Run(new Form1(args.Length > 0 ? args[0] : null));
         }
     }
 }

@@ -1,9 +1,11 @@
 using System;
 using System.Drawing;
+using System.Diagnostics;
 using System.Drawing.Drawing2D;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using FreeTouch;
 using Pegasus.Components;
@@ -13,7 +15,7 @@ using Settings = FreeTouch.Properties.Settings;
 namespace Tests.FreeTouch
 {
     /// <summary>
-    /// frmMain as Program makes it, with the pen stand-in as FreeTouch's pen (04F3:000A).
+    /// frmMain as Program makes it (never shown), with the pen stand-in as FreeTouch's pen (04F3:000A).
     /// </summary>
     public sealed class Tray : IDisposable
     {
@@ -21,7 +23,7 @@ namespace Tests.FreeTouch
 
         public Tray(bool forceCalibration = false)
         {
-            Form = Ui.Run(() => { frmMain f = new frmMain(forceCalibration); f.Show(); return f; });
+            Form = Ui.Run(() => new frmMain(forceCalibration));
         }
 
         public static PenStandIn Pen()
@@ -89,7 +91,7 @@ namespace Tests.FreeTouch
             {
                 Assert.Equal("Windows touch pen is not detected.", tray.TrayText);
                 Assert.False(tray.CalibrateEnabled);
-                System.Threading.Thread.Sleep(2500);
+                Thread.Sleep(2500);
                 using (PenStandIn pen = Tray.Pen())
                 {
                     tray.WaitConnected();
@@ -208,14 +210,33 @@ namespace Tests.FreeTouch
         }
 
         [Fact]
-        public void ExitAsksAndClosesOnYes()
+        public void ExitFromTheTrayMenuAsksAndOnYesEndsTheProgramWithCodeZero()
         {
-            using (Tray tray = new Tray())
+            string bin = Path.GetDirectoryName(typeof(frmMain).Assembly.Location);
+            ProcessStartInfo info = new ProcessStartInfo("mono", "FreeTouch.exe") { WorkingDirectory = bin, UseShellExecute = false };
+            info.EnvironmentVariables["PEGASUS_HID_ROOT"] = Path.Combine(bin, "no-pen");
+            using (Process trayer = Process.Start(new ProcessStartInfo("trayer", "--edge top --align right") { UseShellExecute = false }))
+            using (Process program = Process.Start(info))
             {
-                tray.Click("menuExit");
-                Form question = Ui.Open<Form>(f => f.Modal);
-                Ui.Click(question, "Yes");
-                Ui.Waiting(() => tray.Form.IsDisposed);
+                try
+                {
+                    Thread.Sleep(5000);
+                    // The icon is the tray's only one, at the screen's top right; Exit is the menu's last item.
+                    Ui.XDoTool("mousemove " + (Screen.PrimaryScreen.Bounds.Width - 12) + " 12 click 3");
+                    Thread.Sleep(1000);
+                    Ui.XDoTool("key --delay 500 Up Return Tab Return");
+                    Assert.False(program.WaitForExit(3000));
+                    Ui.XDoTool("click 3");
+                    Thread.Sleep(1000);
+                    Ui.XDoTool("key --delay 500 Up Return Return");
+                    Assert.True(program.WaitForExit(10000));
+                    Assert.Equal(0, program.ExitCode);
+                }
+                finally
+                {
+                    if (!program.HasExited) program.Kill();
+                    trayer.Kill();
+                }
             }
         }
 

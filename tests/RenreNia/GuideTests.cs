@@ -136,19 +136,33 @@ namespace Tests.RenreNia
         }
 
         [Fact]
-        public void TheLocaleIsChineseForAChineseCulture()
+        public void TheLanguageGivenPicksTheSlidesElseTheLocaleDoes()
         {
-            CultureInfo culture = CultureInfo.CurrentCulture;
-            try
+            Ui.Run(() =>
             {
-                Thread.CurrentThread.CurrentCulture = new CultureInfo("zh-TW");
-                Assert.True(new classOperatingSystem().SystemLocaleIsChinese);
-                Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
-                Assert.False(new classOperatingSystem().SystemLocaleIsChinese);
-            }
-            finally
+                CultureInfo culture = CultureInfo.CurrentCulture;
+                try
+                {
+                    Thread.CurrentThread.CurrentCulture = new CultureInfo("zh-TW");
+                    Assert.True(new classOperatingSystem().SystemLocaleIsChinese);
+                    Assert.True(SlidesAreChinese(null));
+                    Assert.False(SlidesAreChinese("English"));
+                    Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+                    Assert.False(new classOperatingSystem().SystemLocaleIsChinese);
+                    Assert.True(SlidesAreChinese("Chinese"));
+                }
+                finally
+                {
+                    Thread.CurrentThread.CurrentCulture = culture;
+                }
+            });
+        }
+
+        private static bool SlidesAreChinese(string language)
+        {
+            using (Form1 guide = new Form1(language))
             {
-                Thread.CurrentThread.CurrentCulture = culture;
+                return (bool)typeof(Form1).GetField("systemLocaleIsChinese", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(guide);
             }
         }
 
