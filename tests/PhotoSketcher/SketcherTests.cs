@@ -141,16 +141,38 @@ namespace Tests.PhotoSketcher
                 Ui.Waiting(() => Common.PenIsConnected);
                 Ui.Run(() => Common.AddNewStroke(Sketcher.Line(10, 10, 100, 100)));
                 PenPictureBox undo = Ui.Run(() => sketcher.Field<PenPictureBox>("btnUndo"));
-                float unit = 9400f / Ui.Run(() => sketcher.Form.Width);
-                Point center = Ui.Run(() => new Point(undo.Left + undo.Width / 2, undo.Top + undo.Height / 2));
-                int penX = (int)(center.X * unit) - 4700, penY = (int)(center.Y * unit) + 2000;
+                string at = PenAt(sketcher, undo);
 
-                pen.Send("hover " + penX + " " + penY);
+                pen.Send("hover " + at);
                 Ui.Waiting(() => Ui.Run(() => undo.Image == undo.ImageHover));
-                pen.Send("down " + penX + " " + penY);
+                pen.Send("down " + at);
                 pen.Send("up");
                 Ui.Waiting(() => Common.Strokes.Count == 0);
+
+                // The pen cursor, shown since the hover, leaves the keys to the window.
+                Ui.XDoTool("key ctrl+y");
+                Ui.Waiting(() => Common.Strokes.Count == 1);
+
+                // The eraser and pen buttons share one place: a tap presses the one shown.
+                string eraser = PenAt(sketcher, Ui.Run(() => sketcher.Field<PenPictureBox>("btnEraser")));
+                foreach (string line in new[] { "hover " + eraser, "down " + eraser, "up" }) pen.Send(line);
+                Ui.Waiting(() => Common.EraserMode);
+                foreach (string line in new[] { "down " + eraser, "up" }) pen.Send(line);
+                Ui.Waiting(() => !Common.EraserMode);
             }
+        }
+
+        /// <summary>
+        /// The pen position of a control's centre: 9400 pen units span the window's width, from pen
+        /// X -4700 and Y 2000.
+        /// </summary>
+        private static string PenAt(Sketcher sketcher, Control control)
+        {
+            return Ui.Run(() =>
+            {
+                float unit = 9400f / sketcher.Form.Width;
+                return (int)((control.Left + control.Width / 2) * unit) - 4700 + " " + ((int)((control.Top + control.Height / 2) * unit) + 2000);
+            });
         }
 
         [Fact]
@@ -282,8 +304,10 @@ namespace Tests.PhotoSketcher
                 ColorPalette palette = Ui.Open<ColorPalette>();
                 Ui.Run(() =>
                 {
+                    PenPictureBox box1 = (PenPictureBox)typeof(ColorPalette).GetField("ColorBox1", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(palette);
                     MethodInfo colorBox = typeof(ColorPalette).GetMethod("ColorBox_Click", BindingFlags.Instance | BindingFlags.NonPublic);
-                    colorBox.Invoke(palette, new object[] { typeof(ColorPalette).GetField("ColorBox1", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(palette), EventArgs.Empty });
+                    colorBox.Invoke(palette, new object[] { box1, EventArgs.Empty });
+                    Assert.Equal(box1.BackColor.ToArgb(), ((Bitmap)palette.BackgroundImage).GetPixel(box1.Left + 5, box1.Top + 5).ToArgb());
                     Assert.Equal(Color.FromArgb(255, 235, 28, 35).ToArgb(), Properties.Settings.Default.PenColor);
 
                     typeof(ColorPalette).GetMethod("penPictureBox1_MouseDown", BindingFlags.Instance | BindingFlags.NonPublic)

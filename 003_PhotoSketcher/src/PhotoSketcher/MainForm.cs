@@ -1146,6 +1146,9 @@ namespace PhotoSketcher
                 btnPen.Visible = Common.EraserMode;
                 Change = true;
             }
+            // Both lie at one place: the shown one is kept in front, where the pen's hit test
+            // finds it.
+            (Common.EraserMode ? btnPen : btnEraser).BringToFront();
 
             // The user and sign-out labels are shown only when a stored token exists.
             if (PhotoSketcher.Properties.Settings.Default.FlickrToken.Length == 0)

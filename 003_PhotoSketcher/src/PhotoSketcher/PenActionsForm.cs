@@ -5,8 +5,8 @@ using System.Windows.Forms;
 namespace PhotoSketcher
 {
     /// <summary>
-    /// The pen actions window: six widths, 1 to 6. A tap on one sets PenWidthID and closes it;
-    /// Escape or a tap beside the widths closes it unchanged.
+    /// The pen actions window: six widths, 1 to 6. A tap or click on one sets PenWidthID and
+    /// closes it; Escape closes it unchanged.
     /// </summary>
     public class PenActionsForm : LayeredWithRegions
     {

@@ -5,7 +5,8 @@ namespace PhotoSketcher
 {
     /// <summary>
     /// The pen's cursor: a small top-most borderless window with the cursor image that follows
-    /// the pen. It shows only while shown and inside ClipRect.
+    /// the pen. It shows only while shown and inside ClipRect. The window is disabled, so showing
+    /// it never takes the focus: the keys keep reaching the window under it.
     /// </summary>
     public static class PenCursor
     {
@@ -68,6 +69,7 @@ namespace PhotoSketcher
                     window.StartPosition = FormStartPosition.Manual;
                     window.ShowInTaskbar = false;
                     window.TopMost = true;
+                    window.Enabled = false;
                     window.Size = new Size(16, 16);
                 }
                 return window;
