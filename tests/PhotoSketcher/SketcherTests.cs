@@ -139,7 +139,12 @@ namespace Tests.PhotoSketcher
             using (Sketcher sketcher = new Sketcher())
             {
                 Ui.Waiting(() => Common.PenIsConnected);
-                Ui.Run(() => Common.AddNewStroke(Sketcher.Line(10, 10, 100, 100)));
+                Ui.Run(() =>
+                {
+                    foreach (Form found in Application.OpenForms.OfType<FoundNotetakerDialog>().ToArray()) found.Close();
+                    sketcher.Form.Focus();
+                    Common.AddNewStroke(Sketcher.Line(10, 10, 100, 100));
+                });
                 PenPictureBox undo = Ui.Run(() => sketcher.Field<PenPictureBox>("btnUndo"));
                 string at = PenAt(sketcher, undo);
 
@@ -149,8 +154,10 @@ namespace Tests.PhotoSketcher
                 pen.Send("up");
                 Ui.Waiting(() => Common.Strokes.Count == 0);
 
-                // The pen cursor, shown since the hover, leaves the keys to the window.
-                Ui.XDoTool("key ctrl+y");
+                // The pen cursor, shown since the hover, leaves the keys to the window under the
+                // pointer.
+                Point corner = Ui.Run(() => sketcher.Field<PictureBox>("MainPictureBox").PointToScreen(new Point(10, 10)));
+                Ui.XDoTool("mousemove " + corner.X + " " + corner.Y + " key ctrl+y");
                 Ui.Waiting(() => Common.Strokes.Count == 1);
 
                 // The eraser and pen buttons share one place: a tap presses the one shown.
