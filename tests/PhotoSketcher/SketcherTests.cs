@@ -68,6 +68,7 @@ namespace Tests.PhotoSketcher
         {
             Ui.CloseModalForms();
             Common.Changed = false;
+            Common.PenIsConnected = false;
             Ui.Run(() =>
             {
                 foreach (Form open in Application.OpenForms.OfType<FoundNotetakerDialog>().ToArray()) open.Close();
