@@ -27,7 +27,7 @@ namespace FreeTouch
             InternalBitmap = new Bitmap(bounds.Width, bounds.Height, PixelFormat.Format24bppRgb);
             using (var g = Graphics.FromImage(InternalBitmap))
             {
-                g.CopyFromScreen(Point.Empty, Point.Empty, bounds.Size);
+                g.CopyFromScreen(bounds.Location, Point.Empty, bounds.Size);
             }
         }
 
@@ -129,7 +129,9 @@ namespace FreeTouch
             try
             {
                 Lock();
-                bitmap.Lock();
+                // A copy within one bitmap locks it once.
+                if (bitmap != this)
+                    bitmap.Lock();
                 for (int i = 0; i < height; i++)
                 {
                     for (int j = 0; j < width; j++)
@@ -181,9 +183,9 @@ namespace FreeTouch
                 for (int x = 0; x < InternalBitmap.Width; x++)
                 {
                     Color pixel = GetPixel(x, y);
-                    // Halves each channel with integer division, so 255 becomes 127 and 1 becomes
-                    // 0.
-                    SetPixel(x, y, Color.FromArgb(pixel.R/2, pixel.G/2, pixel.B/2));
+                    // Halves each colour channel with integer division, so 255 becomes 127 and 1
+                    // becomes 0; alpha is kept.
+                    SetPixel(x, y, Color.FromArgb(pixel.A, pixel.R/2, pixel.G/2, pixel.B/2));
                 }
             }
             Unlock();

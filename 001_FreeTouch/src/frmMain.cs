@@ -431,6 +431,7 @@ namespace FreeTouch
 		{
 			UnitResetProgress resetProgress = new UnitResetProgress(WaitAfterCalibrationMessageTitle, WaitAfterCalibrationMessage, 5000);
 			resetProgress.ShowDialog();
+			resetProgress.Dispose();
 		}
 		private void pegasusPen_OnDisconnect(object sender, EventArgs e)
 		{
@@ -500,11 +501,10 @@ namespace FreeTouch
 		}
 
 		/// <summary>
-		/// Replaces outliers with the mean so they can't skew the later average. A coordinate that
-		/// exactly equals the mean fails every comparison and is replaced by the mean, which gives
-		/// the same value. The tolerance is a percentage of the coordinate itself: with X = 1000
-		/// and TOLLERANCE 5, X is kept up to a mean of 1050. Operator precedence groups the X and Y
-		/// tests unevenly.
+		/// Replaces outliers with the mean so they can't skew the later average: a point is kept
+		/// only when both its X and its Y lie within the tolerance of the mean, a coordinate equal
+		/// to the mean included. The tolerance is a percentage of the coordinate itself: with X =
+		/// 1000 and TOLLERANCE 5, X is kept up to a mean of 1050.
 		/// </summary>
 		private Point[] clearPenCalibrationPoints(Point[] PenCalibrationPoints)
 		{
@@ -519,9 +519,9 @@ namespace FreeTouch
 			Point mediumPoint = new Point(X / PenCalibrationPoints.Length, Y / PenCalibrationPoints.Length);
 			for (int i = 0; i < PenCalibrationPoints.Length; i++)
 			{
-				if (((PenCalibrationPoints[i].X < mediumPoint.X) && (((PenCalibrationPoints[i].X + ((PenCalibrationPoints[i].X * TOLLERANCE) / 100)) >= mediumPoint.X)))
-					|| ((PenCalibrationPoints[i].X > mediumPoint.X) && (((PenCalibrationPoints[i].X - ((PenCalibrationPoints[i].X * TOLLERANCE) / 100)) <= mediumPoint.X))
-					&& (PenCalibrationPoints[i].Y < mediumPoint.Y) && (((PenCalibrationPoints[i].Y + ((PenCalibrationPoints[i].Y * TOLLERANCE) / 100)) >= mediumPoint.Y))
+				if ((((PenCalibrationPoints[i].X <= mediumPoint.X) && (((PenCalibrationPoints[i].X + ((PenCalibrationPoints[i].X * TOLLERANCE) / 100)) >= mediumPoint.X)))
+					|| ((PenCalibrationPoints[i].X > mediumPoint.X) && (((PenCalibrationPoints[i].X - ((PenCalibrationPoints[i].X * TOLLERANCE) / 100)) <= mediumPoint.X))))
+					&& (((PenCalibrationPoints[i].Y <= mediumPoint.Y) && (((PenCalibrationPoints[i].Y + ((PenCalibrationPoints[i].Y * TOLLERANCE) / 100)) >= mediumPoint.Y)))
 					|| ((PenCalibrationPoints[i].Y > mediumPoint.Y) && (((PenCalibrationPoints[i].Y - ((PenCalibrationPoints[i].Y * TOLLERANCE) / 100)) <= mediumPoint.Y)))))
 				{
 					points.Add(PenCalibrationPoints[i]);
@@ -709,6 +709,7 @@ namespace FreeTouch
 						myProcess.WaitForExit();
 						//get the exit code from the process and store it in a variable   
 						guideExitCode = myProcess.ExitCode;
+						myProcess.Dispose();
 
 						//if we got exit code 1 from the application start the calibration
 						if (guideExitCode == 1)

@@ -285,13 +285,18 @@ namespace Tests.FreeTouch
         }
 
         [Fact]
-        public void CalibrationPointsKeepThoseBelowTheMeanWithinToleranceAndReplaceOutliersByIt()
+        public void CalibrationPointsKeepThoseWithinToleranceOfTheMeanInXAndYAndReplaceOutliersByIt()
         {
             Point[] points = Enumerable.Repeat(new Point(1000, 1000), 20).Concat(Enumerable.Repeat(new Point(1090, 1000), 10)).ToArray();
             using (Tray tray = new Tray())
             {
                 Point[] cleared = (Point[])tray.Call("clearPenCalibrationPoints", new object[] { points });
                 Assert.Equal(Enumerable.Repeat(new Point(1000, 1000), 20).Concat(Enumerable.Repeat(new Point(1030, 1000), 10)), cleared);
+
+                // A point far off in X is replaced though its Y lies within the tolerance.
+                points = Enumerable.Repeat(new Point(1000, 1000), 29).Concat(new[] { new Point(1300, 1010) }).ToArray();
+                cleared = (Point[])tray.Call("clearPenCalibrationPoints", new object[] { points });
+                Assert.Equal(Enumerable.Repeat(new Point(1000, 1000), 29).Concat(new[] { new Point(1010, 1000) }), cleared);
             }
         }
 
