@@ -329,9 +329,9 @@ namespace Pegasus.Library
             // value of 0xFFF6 reads back as -1.0.
             get { return ((short)Internal.Core.GetDeviceAngle()) / 10f; }
             // Multiplying by ten and casting keeps one decimal place and drops the rest, so 12.37
-            // is stored as 123; a negative angle is stored as a wrapped unsigned value and reads
-            // back correctly only while its low 16 bits carry it.
-            set { Internal.Core.SetDeviceAngle((uint)(value * 10)); }
+            // is stored as 123; a negative angle goes through int and is stored as a wrapped
+            // unsigned value, which reads back correctly while its low 16 bits carry it.
+            set { Internal.Core.SetDeviceAngle((uint)(int)(value * 10)); }
         }
 
         /// <summary>

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Concurrent;
 using System.ComponentModel;
 using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
 using Pegasus.Components;
 using Pegasus.Library;
 using Pegasus.Library.Internal;
@@ -99,6 +101,48 @@ namespace Tests.PegasusLibrary
             Receive(device, whole, whole.Length);
             Assert.Equal(new byte[] { 0x81, 0xD1, 0x2A, 0, 0, 0 }, (byte[])result.GetValue(device));
             Core.PID = 0;
+        }
+
+        [Fact]
+        public void AFailedDetectOrSynchronousDownloadReportsItsError()
+        {
+            pen.OnDetectCompleted += (s, e) => events.Add("detected " + e.Detected + ": " + e.Error.Message);
+            MethodInfo detectCompleted = typeof(Core).GetMethod("DetectBackgroundWorker_RunWorkerCompleted", BindingFlags.Static | BindingFlags.NonPublic);
+            RunWorkerCompletedEventArgs failed = new RunWorkerCompletedEventArgs(null, new PegasusPenException("probe failed"), false);
+            Ui.Run(() => detectCompleted.Invoke(null, new object[] { null, failed }));
+            Assert.Equal("detected False: probe failed", Next());
+
+            // A device that can't be written to fails the download on the worker.
+            Core.PenDevice = (IPenDevice)Activator.CreateInstance(typeof(SpecifiedUSBDevice), true);
+            try
+            {
+                Exception error = Record.Exception(() => Ui.Run(() => Core.DownloadSync2(pen)));
+                Assert.IsType<HIDDeviceException>(error.GetBaseException());
+            }
+            finally
+            {
+                Core.PenDevice = null;
+            }
+        }
+
+        [Fact]
+        public void ADownloadHeaderLaterThanTheCommandIsWaitedForAndPenPacketsFollowIt()
+        {
+            using (PenStandIn standIn = new PenStandIn())
+            using (PenOnForm form = new PenOnForm())
+            {
+                Ui.Waiting(() => Core.PenDevice is SpecifiedUSBDevice);
+                SpecifiedUSBDevice device = (SpecifiedUSBDevice)Core.PenDevice;
+                Task<int> size = Task.Run(() => device.GetNotesSize());
+                standIn.Expect("cmd B5");
+                Thread.Sleep(100);
+                byte[] header = Report(0xAA, 0xAA, 0xAA, 0xAA, 0xAA, 0, 2, 0x55, 0x55);
+                Receive(device, header, header.Length);
+                Assert.Equal(2 * device.InputReportLength, size.Result);
+                standIn.Expect("cmd B7");
+                standIn.Send("down 3 4");
+                Assert.Equal("down 3 4", Next());
+            }
         }
 
         private static void Receive(SpecifiedUSBDevice device, byte[] report, int length)

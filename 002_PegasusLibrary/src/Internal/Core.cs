@@ -84,6 +84,8 @@ namespace Pegasus.Library.Internal
 
 		// Download manual reset event
 		private static ManualResetEvent DownloadManualResetEvent = new ManualResetEvent(false);
+		// The download worker's error, for DownloadSync2.
+		private static Exception DownloadError;
 
 		// Download background worker
 		private static BackgroundWorker DownloadBackgroundWorker = new BackgroundWorker();
@@ -250,6 +252,8 @@ namespace Pegasus.Library.Internal
 
 		internal static void SetTabletMode(bool value)
 		{
+			VerifyDeviceIsConnected();
+
 			byte tabMode = 0x01;
 			if (value)
 			{
@@ -611,7 +615,8 @@ namespace Pegasus.Library.Internal
 
 		private static void DetectBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
-			DoDetectCompleted((bool)e.Result, e.Error);
+			// Result can't be read once the worker has thrown: the error is reported instead.
+			DoDetectCompleted(e.Error == null && (bool)e.Result, e.Error);
 		}
 
 		/// <summary>
@@ -1077,8 +1082,8 @@ namespace Pegasus.Library.Internal
 		#region Download Methods
 
 		/// <summary>
-		/// Blocks until the worker's finally sets the event. It then returns notebook as it stands
-		/// at that moment.
+		/// Blocks until the worker's finally sets the event. It then throws the worker's error, or
+		/// returns notebook as it stands at that moment.
 		/// </summary>
 		internal static Notebook DownloadSync2(PegasusPen PegasusPenComponent)
 		{
@@ -1091,6 +1096,12 @@ namespace Pegasus.Library.Internal
 				StartDownload(PegasusPenComponent);
 
 				DownloadManualResetEvent.WaitOne();
+
+				// The completed event, which carries the error, comes only after this returns.
+				if (DownloadError != null)
+				{
+					throw DownloadError;
+				}
 
 				return notebook;
 			}
@@ -1147,6 +1158,7 @@ namespace Pegasus.Library.Internal
 			}
 
 			notebook = null;
+			DownloadError = null;
 
 			VerifyDeviceIsConnected();
 			DownloadingComponent = PegasusPenComponent;
@@ -1191,6 +1203,11 @@ namespace Pegasus.Library.Internal
 				{
 					e.Cancel = true;
 				}
+			}
+			catch (Exception error)
+			{
+				DownloadError = error;
+				throw;
 			}
 			finally
 			{

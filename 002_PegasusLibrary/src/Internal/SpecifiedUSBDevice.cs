@@ -24,7 +24,8 @@ namespace Pegasus.Library.Internal
         ManualResetEvent DownloadManualResetEvent = new ManualResetEvent(false);
         /// <summary>
         /// Static, so every instance shares one count. It is written by the read thread when the
-        /// download header arrives and read by Download and GetNotesSize after their short sleep.
+        /// download header arrives and read by Download and GetNotesSize once they have waited for
+        /// it.
         /// </summary>
         private static int DownloadReportCount = 0;
         /// <summary>
@@ -218,6 +219,7 @@ namespace Pegasus.Library.Internal
                         // Stops the asynchronous reader, so that Download can read the raw reports
                         // directly. The rest of this input report is dropped.
                         HoldAsyncRead = true;
+                        DownloadManualResetEvent.Set();
                         return;
 
                     }
@@ -462,11 +464,12 @@ namespace Pegasus.Library.Internal
             LastProgressPercent = 0;
 
             //send download command and handle everything with events.
+            DownloadManualResetEvent.Reset();
             SendUSBCommand(DownloadCommand);
 
-            // Gives the read thread time to see the header and switch UsbDownloadState. If the
-            // reply is later than this, the method throws the no-response error.
-            Thread.Sleep(20);
+            // Waits up to a second for the read thread to see the header and switch
+            // UsbDownloadState. With no header by then, the method throws the no-response error.
+            DownloadManualResetEvent.WaitOne(1000);
 
             if (UsbDownloadState == UsbDownloadState.Downloading)
             {
@@ -834,8 +837,11 @@ namespace Pegasus.Library.Internal
 
             //send and wait for the response
             byte[] response = PerformUSBCommand(SetDeviceIDCommand);
-            // No reply gives null, and ParseUSBCommandResponse then throws NullReferenceException.
-            // Any positive status from the device raises PegasusPenException.
+            // No reply, or any positive status from the device, raises PegasusPenException.
+            if (response == null)
+            {
+                throw new PegasusPenException("No reply from device while setting the DeviceID.");
+            }
             int result = ParseUSBCommandResponse(response);
             if (result > 0)
             {
@@ -862,6 +868,10 @@ namespace Pegasus.Library.Internal
         {
             //send and wait for the response
             byte[] response = PerformUSBCommand(ClearIDCommand);
+            if (response == null)
+            {
+                throw new PegasusPenException("No reply from device while clearing the DeviceID.");
+            }
             int result = ParseUSBCommandResponse(response);
             if (result > 0)
             {
@@ -963,9 +973,10 @@ namespace Pegasus.Library.Internal
         {
             int notesSize = 0;
 
+            DownloadManualResetEvent.Reset();
             SendUSBCommand(DownloadCommand);
 
-            Thread.Sleep(20);
+            DownloadManualResetEvent.WaitOne(1000);
 
             if (UsbDownloadState == UsbDownloadState.Downloading)
             {
