@@ -267,7 +267,7 @@ namespace Tests.PhotoSketcher
         }
 
         [Fact]
-        public void DroppedPhotoIsOpened()
+        public void DroppedPhotoIsOpenedAndACommandForAMissingOneKeepsIt()
         {
             using (Sketcher sketcher = new Sketcher())
             {
@@ -276,6 +276,10 @@ namespace Tests.PhotoSketcher
                 Ui.Run(() => Common.ExternalFile_DragDrop(null, new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy)));
                 Ui.Waiting(() => Common.MainFileName == other);
                 Assert.Equal(200, Ui.Run(() => sketcher.Form.MainImage.Width));
+
+                // A copy-data command naming a missing file keeps the photo open.
+                Ui.Run(() => Common.PerformCopyDataCommand(Path.Combine(Path.GetDirectoryName(other), "missing.jpg")));
+                Assert.Equal(other, Common.MainFileName);
             }
         }
 
@@ -323,12 +327,26 @@ namespace Tests.PhotoSketcher
                     Assert.Equal(Color.FromArgb(0xD3, 0xD3, 0xD3), Common.PenColor);
 
                     PenPictureBox width4 = (PenPictureBox)typeof(ColorPalette).GetField("WidthBox4", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(palette);
+                    bool mouseClicked = false;
+                    width4.MouseClick += (s, e) => mouseClicked = true;
                     width4.OnMouseClick(new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0));
+                    Assert.True(mouseClicked);
+                    Tap(width4);
                     Assert.Equal(4, Common.PenWidth);
                     Assert.Equal(4, Properties.Settings.Default.PenWidth);
                     palette.Close();
                 });
             }
+        }
+
+        /// <summary>
+        /// A pen tap on a button, as the program passes it on, on the UI thread.
+        /// </summary>
+        private static void Tap(PenPictureBox button)
+        {
+            Point centre = button.PointToScreen(new Point(button.Width / 2, button.Height / 2));
+            button.DoPenDown(centre);
+            button.DoPenUp(centre);
         }
 
         [Fact]
@@ -338,7 +356,7 @@ namespace Tests.PhotoSketcher
             {
                 Ui.Post(() => sketcher.Call("MainForm_KeyDown", sketcher.Form, new KeyEventArgs(Keys.C)));
                 PenActionsForm actions = Ui.Open<PenActionsForm>();
-                Ui.Run(() => actions.Controls.OfType<PenPictureBox>().Single(b => (int)b.Tag == 5).OnMouseClick(new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0)));
+                Ui.Run(() => Tap(actions.Controls.OfType<PenPictureBox>().Single(b => (int)b.Tag == 5)));
                 Ui.Waiting(() => Common.PenWidth == 5);
             }
         }
@@ -350,6 +368,8 @@ namespace Tests.PhotoSketcher
             {
                 Ui.Run(() =>
                 {
+                    // The eraser is three times the pen's width, on screen as when saving.
+                    Assert.Equal(Common.PenWidth * 3, Common.EraserPen.Width);
                     sketcher.Call("btnEraser_Click", null, EventArgs.Empty);
                     Assert.True(Common.EraserMode);
                     Assert.True(sketcher.Field<PenPictureBox>("btnPen").Visible);
@@ -374,7 +394,7 @@ namespace Tests.PhotoSketcher
         }
 
         [Fact]
-        public void StrokeBuilderKeepsTwoPointsForOneMoveAndNoneForATap()
+        public void StrokeBuilderKeepsEveryPointOfAStrokeAndNoneForATap()
         {
             StrokeBuilder.PenDown(new PointF(1, 2));
             Assert.Null(StrokeBuilder.PenUp(Color.Red, 3, false));
@@ -382,8 +402,13 @@ namespace Tests.PhotoSketcher
             StrokeBuilder.PenDown(new PointF(1, 2));
             StrokeBuilder.PenMove(new PointF(5, 6));
             Stroke stroke = StrokeBuilder.PenUp(Color.Red, 3, true);
-            Assert.Equal(new[] { new PointF(1, 2), new PointF(1, 2) }, stroke.points);
+            Assert.Equal(new[] { new PointF(1, 2), new PointF(5, 6) }, stroke.points);
             Assert.True(stroke.Eraser);
+
+            StrokeBuilder.PenDown(new PointF(1, 2));
+            StrokeBuilder.PenMove(new PointF(3, 4));
+            StrokeBuilder.PenMove(new PointF(5, 6));
+            Assert.Equal(new[] { new PointF(1, 2), new PointF(3, 4), new PointF(5, 6) }, StrokeBuilder.PenUp(Color.Red, 3, false).points);
         }
     }
 }

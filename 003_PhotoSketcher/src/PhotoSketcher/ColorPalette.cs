@@ -551,9 +551,11 @@ namespace PhotoSketcher
 			// Lighter gradient end: each channel plus 40, capped at 255; e.g. (235,28,35) gives
 			// (255,68,75).
 			Color Color2=Color.FromArgb(255,Math.Min(Color1.R+Delta2,255),Math.Min(Color1.G+Delta2,255),Math.Min(Color1.B+Delta2,255));
-			LinearGradientBrush brush=new LinearGradientBrush(new Point(pic.Left,pic.Top), new Point(pic.Bottom,pic.Right),Color1,Color2);
+			LinearGradientBrush brush=new LinearGradientBrush(new Point(pic.Left,pic.Top), new Point(pic.Right,pic.Bottom),Color1,Color2);
 			GraphicsPath gp=RoundedRectangle.Create(pic.Bounds,14);
 			g.FillPath(brush,gp);
+			brush.Dispose();
+			gp.Dispose();
 		}
 
 
@@ -567,6 +569,7 @@ namespace PhotoSketcher
 			// The line leaves 18 pixels at each side; e.g. a 91-wide box at 388 draws from 406 to
 			// 461.
 			g.DrawLine(pen,new Point(pic.Left+18+offset,top),new Point(pic.Right-18+offset,top));
+			pen.Dispose();
 		}
 
 		private void ColorBox_Click(object sender, System.EventArgs e)

@@ -36,7 +36,7 @@ namespace PhotoSketcher
             Pen.Color = PenColor;
             Pen.Width = (float)PenWidth;
             
-            EraserPen.Width = (float)(PenWidth*2);
+            EraserPen.Width = (float)(PenWidth*3);
             EraserPen.StartCap = LineCap.Square;
             EraserPen.EndCap = LineCap.Square;
 
@@ -293,7 +293,11 @@ namespace PhotoSketcher
         {
             if (FileName.Length > 0 && CloseFile() == true)
             {
-                LoadJpegFileToImage(FileName);
+                // A file that can't be read leaves the closed, empty document as it is.
+                if (!LoadJpegFileToImage(FileName))
+                {
+                    return;
+                }
                 Common.formInterface.SetFormLayout();
 
                 Common.MainFileName = FileName;
@@ -351,7 +355,7 @@ namespace PhotoSketcher
 
         public static void PerformCopyDataCommand(string FileName)
         {
-            if (File.Exists(FileName) && CloseFile() == false)
+            if (!File.Exists(FileName) || CloseFile() == false)
             {
                 return;
             }
@@ -393,15 +397,22 @@ namespace PhotoSketcher
 
             System.IO.File.Copy(FileName, tempFileName, true);
 
+            Stream s = null;
             try
             {
-                Stream s = File.Open(tempFileName, FileMode.Open);
+                s = File.Open(tempFileName, FileMode.Open);
                 Common.formInterface.MainImage = Image.FromStream(s);
 
                 return true;
             }
             catch
             {
+                // No image holds the stream of a file that can't be read, so it and its copy go.
+                if (s != null)
+                {
+                    s.Close();
+                }
+                File.Delete(tempFileName);
                 MessageBox.Show(String.Format(Strings.Translate("CannotOpenFileMsg"), FileName));
             }
 
@@ -593,6 +604,8 @@ namespace PhotoSketcher
 
 
             result.Save(FileName, imageEncoder, encoderParameters);
+            imageWithStrokes.Dispose();
+            result.Dispose();
         }
 
 
@@ -703,6 +716,8 @@ namespace PhotoSketcher
 
 
             result.Save(stream, imageEncoder, encoderParameters);
+            imageWithStrokes.Dispose();
+            result.Dispose();
         }
 
 

@@ -156,15 +156,18 @@ namespace PhotoSketcher
 		}
 
 		/// <summary>
-		/// This locks both bitmaps itself and always unlocks them, even on an exception, so neither
-		/// may already be locked.
+		/// This locks both bitmaps itself, the same one once, and always unlocks them, even on an
+		/// exception, so neither may already be locked.
 		/// </summary>
 		public void CopyTo(FastBitmap bitmap, int destx, int desty, int srcx, int srcy, int width, int height)
 		{
 			try
 			{
 				Lock();
-				bitmap.Lock();
+				if(bitmap != this)
+				{
+					bitmap.Lock();
+				}
 
 				for(int y = 0; y < height; y ++)
 				{
@@ -219,9 +222,8 @@ namespace PhotoSketcher
 				for(int x = 0; x < InternalBitmap.Width; x ++)
 				{
 					Color c = GetPixel(x, y);
-					// The three-argument FromArgb sets alpha to 255, so translucent pixels become
-					// opaque.
-					SetPixel(x, y, Color.FromArgb(c.R / 2, c.G / 2, c.B / 2));
+					// Each colour channel is halved; alpha is kept.
+					SetPixel(x, y, Color.FromArgb(c.A, c.R / 2, c.G / 2, c.B / 2));
 				}
 			}
 

@@ -107,7 +107,9 @@ namespace PhotoSketcher
                 case WM_SYSCOMMAND:
                     if (m.WParam == (IntPtr)(int)WM_SYSCOMMAND_WPARAM.SC_MAXIMIZE)
                     {
+                        // Not passed on, so the window is not maximized.
                         m.Result = (IntPtr)1;
+                        return;
                     }
                     break;
                 case WM_MOVING:
@@ -191,6 +193,7 @@ namespace PhotoSketcher
             m.Scale(Common.Zoom, Common.Zoom);
             m.Translate(MainPictureBox.Left, MainPictureBox.Top, MatrixOrder.Append);
             m.TransformPoints(ImagePoints);
+            m.Dispose();
         }
 
         /// <summary>
@@ -202,6 +205,7 @@ namespace PhotoSketcher
             Matrix m = new Matrix();
             m.Scale(Common.Zoom, Common.Zoom);
             m.TransformPoints(ImagePoints);
+            m.Dispose();
         }
 
         private double Distance(Point P1, Point P2)
@@ -476,6 +480,7 @@ namespace PhotoSketcher
             finally
             {
                 CurrentForm = this;
+                SaveActions.Dispose();
             }
 
         }
@@ -495,6 +500,7 @@ namespace PhotoSketcher
             finally
             {
                 CurrentForm = this;
+                PalleteDialog.Dispose();
                 PalleteDialog = null;
             }
 
@@ -511,6 +517,7 @@ namespace PhotoSketcher
             finally
             {
                 CurrentForm = this;
+                ColorChooser.Dispose();
                 ColorChooser = null;
             }
         }
@@ -530,6 +537,7 @@ namespace PhotoSketcher
             finally
             {
                 CurrentForm = this;
+                ColorPaletteDlg.Dispose();
                 ColorPaletteDlg = null;
                 // Re-enabled in finally as well, so a failing dialog does not leave the button
                 // disabled.
@@ -552,6 +560,7 @@ namespace PhotoSketcher
                         OptionsForm Options = new OptionsForm();
                         CurrentForm = Options;
                         Options.ShowDialog();
+                        Options.Dispose();
                         // The hint setting is read again because the options dialog may have
                         // changed it.
                         ToolTips.Active = Properties.Settings.Default.ShowHints;
@@ -566,6 +575,7 @@ namespace PhotoSketcher
             finally
             {
                 CurrentForm = this;
+                Settings.Dispose();
             }
         }
 
@@ -590,6 +600,10 @@ namespace PhotoSketcher
             if (!StrokeBuilder.InStroke)
             {
                 // The Drawing LAYER..
+                if (DrawingLayer != null)
+                {
+                    DrawingLayer.Dispose();
+                }
                 DrawingLayer = new Bitmap(MainPictureBox.Width, MainPictureBox.Height);
                 if (Common.Strokes != null && Common.Strokes.Count > 0)
                 {
@@ -633,6 +647,8 @@ namespace PhotoSketcher
                                 Graphics.DrawCurve(Eraser, Points);  
                             }
                         }
+                        Pen.Dispose();
+                        Eraser.Dispose();
                     }
                 }
             }
@@ -728,7 +744,6 @@ namespace PhotoSketcher
 
         private void FacebookPostWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            this.tempFileName = SaveToTempFile();
             this.facebookAPI.Post(
                 e.Argument.ToString(),
                 null,
@@ -782,8 +797,9 @@ namespace PhotoSketcher
 
                         FacebookAlbum album = facebookAlbumSelect.ListBox.SelectedItem as FacebookAlbum;
                         String graph = "/" + album.Id + "/photos";
-                        // The graph path is passed as the worker argument and read back through
-                        // e.Argument in DoWork.
+                        // The photo is saved here, on the thread that paints it. The graph path is
+                        // passed as the worker argument and read back through e.Argument in DoWork.
+                        this.tempFileName = SaveToTempFile();
                         this.FacebookPostWorker.RunWorkerAsync(graph);
                     }
                 }
@@ -854,7 +870,8 @@ namespace PhotoSketcher
                     PB.Show();
                     Application.DoEvents();
 
-                    this.FlickrPostWorker.RunWorkerAsync();
+                    // The photo is saved here, on the thread that paints it, and its file passed on.
+                    this.FlickrPostWorker.RunWorkerAsync(SaveToTempFile());
                 }
             }
             finally
@@ -865,7 +882,7 @@ namespace PhotoSketcher
 
         private void FlickrPostWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            String fileName = SaveToTempFile();
+            String fileName = (String)e.Argument;
             this.flickrEx.UploadPicture(fileName);
         }
 
@@ -1008,9 +1025,9 @@ namespace PhotoSketcher
             Width = NewSize.Width + TotalMarginWidth;
             Height = NewSize.Height + TotalMarginHeight;
 
-            // Centred using the working-area size.
-            Left = (Screen.GetWorkingArea(this).Width - Width) / 2;
-            Top = (Screen.GetWorkingArea(this).Height - Height) / 2;
+            // Centred in the working area.
+            Left = Screen.GetWorkingArea(this).Left + (Screen.GetWorkingArea(this).Width - Width) / 2;
+            Top = Screen.GetWorkingArea(this).Top + (Screen.GetWorkingArea(this).Height - Height) / 2;
 
             MainPictureBox.Bounds = new Rectangle(DialogMarginWidth, DialogMarginHeight, NewSize.Width, NewSize.Height);
 
@@ -1053,7 +1070,7 @@ namespace PhotoSketcher
 
             LeftBox.Bounds = new Rectangle(0, TopLeftBox.Bottom, LeftBox.Image.Width, BottomLeftBox.Top - TopLeftBox.Bottom + 2);
 
-            TopBox.Location = new Point((Width - TopLeftBox.Width) / 2, 0);
+            TopBox.Location = new Point((Width - TopBox.Width) / 2, 0);
             TopSideLeftBox.Bounds = new Rectangle(TopLeftBox.Right, 0, TopBox.Left - TopLeftBox.Right + 5, TopSideLeftBox.Image.Height);
             TopSideRightBox.Bounds = new Rectangle(TopBox.Right, 0, TopRightBox.Left - TopBox.Right + 2, TopSideRightBox.Image.Height);
             
@@ -1232,13 +1249,15 @@ namespace PhotoSketcher
             Process Process = new Process();
             Process.StartInfo = PSI;
             Process.Start();
+            Process.Dispose();
         }
 
         private String SaveToTempFile()
         {
-            // GetTempFileName creates an empty file. Its path is used only for the temp directory
-            // and as the last-resort base name.
+            // GetTempFileName creates an empty file, deleted at once. Its path is used only for the
+            // temp directory and as the last-resort base name.
             String tempFileName = Path.GetTempFileName();
+            File.Delete(tempFileName);
 
             String savedFileName = Common.SaveAsFileName;
             // The name comes from SaveAsFileName, then MainFileName, then the temp file, and is

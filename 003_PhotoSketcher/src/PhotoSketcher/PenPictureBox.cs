@@ -197,8 +197,12 @@ namespace PhotoSketcher
                 {
                     base.OnClick(e);
                 }
-                
-                // Re-raising enter brings back the hover image after the release.
+
+                // Released first, so that re-raising enter brings back the hover image after it.
+                if (!this.Effects.TwoStateButton)
+                {
+                    this.DownState = false;
+                }
                 this.OnMouseEnter(EventArgs.Empty);
             }
             else
@@ -243,7 +247,7 @@ namespace PhotoSketcher
         {
             if (this.Enabled)
             {
-                base.OnClick(e);
+                base.OnMouseClick(e);
             }
         }
 

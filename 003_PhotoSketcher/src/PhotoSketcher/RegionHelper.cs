@@ -68,6 +68,7 @@ namespace PhotoSketcher
                 // The region comes from the image current at call time and does not follow later
                 // Image changes.
                 pictureBox.Region = new Region(graphicsPath);
+                graphicsPath.Dispose();
             }
         }
     }

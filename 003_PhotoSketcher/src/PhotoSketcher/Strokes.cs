@@ -70,15 +70,9 @@ namespace PhotoSketcher
 				s.Width = Width;
 				s.Eraser = Eraser;
 
-				// With a single move, both copied points are the pen-down point.
-				if (Index == 1)
-				{
-					ImagePoints[1] = ImagePoints[0];
-					Index = 2;
-				}
-
-				s.points = new PointF[Index];
-				Array.Copy(ImagePoints, s.points, Index);
+				// Index is the last point's index: the pen-down point and every move are copied.
+				s.points = new PointF[Index + 1];
+				Array.Copy(ImagePoints, s.points, Index + 1);
 				Index = 0;
 				return s;
 			}
