@@ -117,7 +117,7 @@ namespace Tests.PegasusLibrary
             try
             {
                 Exception error = Record.Exception(() => Ui.Run(() => Core.DownloadSync2(pen)));
-                Assert.IsType<HIDDeviceException>(error.GetBaseException());
+                Assert.IsType<HIDDeviceException>(error?.GetBaseException());
             }
             finally
             {
