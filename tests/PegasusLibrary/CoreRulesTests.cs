@@ -128,10 +128,11 @@ namespace Tests.PegasusLibrary
         [Fact]
         public void ADownloadHeaderLaterThanTheCommandIsWaitedForAndPenPacketsFollowIt()
         {
+            bool connected = false;
             using (PenStandIn standIn = new PenStandIn())
-            using (PenOnForm form = new PenOnForm())
+            using (PenOnForm form = new PenOnForm(p => p.OnConnect += (s, e) => connected = true))
             {
-                Ui.Waiting(() => Core.PenDevice is SpecifiedUSBDevice);
+                Ui.Waiting(() => connected);
                 SpecifiedUSBDevice device = (SpecifiedUSBDevice)Core.PenDevice;
                 Task<int> size = Task.Run(() => device.GetNotesSize());
                 standIn.Expect("cmd B5");
