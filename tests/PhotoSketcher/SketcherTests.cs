@@ -161,8 +161,11 @@ namespace Tests.PhotoSketcher
                 Ui.XDoTool("mousemove " + corner.X + " " + corner.Y + " key ctrl+y");
                 Ui.Waiting(() => Common.Strokes.Count == 1);
 
-                // The eraser and pen buttons share one place: a tap presses the one shown.
-                string eraser = PenAt(sketcher, Ui.Run(() => sketcher.Field<PenPictureBox>("btnEraser")));
+                // The eraser and pen buttons share one place: a tap presses the one shown, once
+                // the pen's connection has enabled it.
+                PenPictureBox eraserButton = Ui.Run(() => sketcher.Field<PenPictureBox>("btnEraser"));
+                Ui.Waiting(() => Ui.Run(() => eraserButton.Enabled));
+                string eraser = PenAt(sketcher, eraserButton);
                 foreach (string line in new[] { "hover " + eraser, "down " + eraser, "up" }) pen.Send(line);
                 Ui.Waiting(() => Common.EraserMode);
                 foreach (string line in new[] { "down " + eraser, "up" }) pen.Send(line);
