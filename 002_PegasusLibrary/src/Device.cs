@@ -107,7 +107,7 @@ namespace Pegasus.Library
 
         private  ushort HiWord(uint integer)
         {
-            return (ushort)((integer >> (byte)16) & 0xffff);
+            return (ushort)((integer >> 16) & 0xffff);
 
 
         }
@@ -120,20 +120,20 @@ namespace Pegasus.Library
 
         private  byte HiByte(ushort integer)
         {
-            return (byte)((integer >> (byte)8) & 0xff);
+            return (byte)((integer >> 8) & 0xff);
         }
 
         private  ushort MakeWord(byte LowByte, byte HiByte)
         {
             // For example, low 0x34 and high 0x12 give 0x1234.
-            return (ushort)(((HiByte & 0xff) << (byte)8) | (LowByte & 0xff));
+            return (ushort)(((HiByte & 0xff) << 8) | (LowByte & 0xff));
         }
 
         private  uint MakeLong(ushort LowWord, ushort HiWord)
         {
             // The high word is shifted as an int, so a high word of 0x8000 or more sets the sign
             // bit before the cast back to uint.
-            return (uint)(((HiWord & 0xffff) << (byte)16) | (LowWord & 0xffff));
+            return (uint)(((HiWord & 0xffff) << 16) | (LowWord & 0xffff));
         }
 
 

@@ -149,9 +149,7 @@ namespace Pegasus.Library.Internal
         public static SpecifiedUSBDevice FindSpecifiedDevice(int vendor_id, int product_id)
         {
             // Returns null when no matching device is present, and callers must check for that.
-            SpecifiedUSBDevice awesome =
-                (SpecifiedUSBDevice)HIDDevice.FindDevice(vendor_id, product_id, typeof(SpecifiedUSBDevice));
-            return awesome;
+            return (SpecifiedUSBDevice)HIDDevice.FindDevice(vendor_id, product_id, typeof(SpecifiedUSBDevice));
         }
         #endregion
 
@@ -399,8 +397,7 @@ namespace Pegasus.Library.Internal
             {
                 case 0xC0:                                      // Return Current Note Count
                     // Little-endian 16-bit count. For example, 05 01 gives 0x0105, which is 261.
-                    int c = data[2] + ((int)data[3] << 8);
-                    return c;
+                    return data[2] + ((int)data[3] << 8);
                 case 0xC1:
                     return data[2] + ((int)data[3] << 8) + ((int)data[4] << 16) + ((int)data[5] << 24);
                 case 0xD0:      //Set Device ID, return value
@@ -408,7 +405,7 @@ namespace Pegasus.Library.Internal
                 case 0xD1:      //Return Pen ID
                     byte[] id = new byte[4];
                     Array.Copy(data, 2, id, 0, 4);
-                    return (int)Core.ByteArrayToInt(id);
+                    return Core.ByteArrayToInt(id);
                 case 0xD2:
                     return data[2];
             }
@@ -424,25 +421,25 @@ namespace Pegasus.Library.Internal
         
         public void Download()
         {
-            bool whole = false;
+            bool writeReport = false;
             string PenPath = HIDDevice.AssemblyDirectory;
 
-            // The report writer discards everything, and whole is always false, so none of the
+            // The report writer discards everything, and writeReport is always false, so none of the
             // report lines below are ever written.
-            StreamWriter config = StreamWriter.Null;
-            if (whole == true)
+            StreamWriter report = StreamWriter.Null;
+            if (writeReport == true)
             {
-                config.WriteLine("Download Report");
-                config.WriteLine("-------------------");
-                config.WriteLine("Time: " + DateTime.Now);
+                report.WriteLine("Download Report");
+                report.WriteLine("-------------------");
+                report.WriteLine("Time: " + DateTime.Now);
             }
 
             //How many notes?
             int numNotebooks = this.GetNumberOfNotes();
 
-            if (whole == true)
+            if (writeReport == true)
             {
-                config.WriteLine("Note Count = " + numNotebooks);
+                report.WriteLine("Note Count = " + numNotebooks);
             }
             
             // A count of -1, meaning no reply, is not 0, so in that case the download command is
@@ -450,9 +447,9 @@ namespace Pegasus.Library.Internal
             if (numNotebooks == 0)
             {
                 Core.notebook = new Notebook();
-                if (whole == true)
+                if (writeReport == true)
                 {
-                    config.WriteLine("Note Count is 0 -> Return empty notebook.");
+                    report.WriteLine("Note Count is 0 -> Return empty notebook.");
                 }
                 return; // Don't do anything if there are no notebooks.
             }
@@ -475,9 +472,9 @@ namespace Pegasus.Library.Internal
             {
                 try
                 {
-                    if (whole == true)
+                    if (writeReport == true)
                     {
-                        config.WriteLine("UsbDownloadState = UsbDownloadState.Downloading");
+                        report.WriteLine("UsbDownloadState = UsbDownloadState.Downloading");
                     }
 
                     int BytesRead = 0;
@@ -486,20 +483,20 @@ namespace Pegasus.Library.Internal
                     // reserves 62 payload bytes per report, which is a 64-byte report minus two
                     // header bytes.
                     DownloadSize = InputReportLength * DownloadReportCount;
-                    if (whole == true)
+                    if (writeReport == true)
                     {
-                        config.WriteLine("DownloadSize=" + DownloadSize);
+                        report.WriteLine("DownloadSize=" + DownloadSize);
                     }
                  
                     byte[] DownloadBuffer = new byte[DownloadSize];
                     byte[] TempBuffer     = new byte[DownloadSize];
                     DataBuffer            = new byte[DownloadReportCount * (64 - 2)];
                     
-                    if (whole == true)
+                    if (writeReport == true)
                     {
-                        config.WriteLine("");
-                        config.WriteLine("Download Reports.");
-                        config.WriteLine("-------------------");
+                        report.WriteLine("");
+                        report.WriteLine("Download Reports.");
+                        report.WriteLine("-------------------");
                     }
 
                     DebugString("Begin Download! Sending Ack...");
@@ -515,9 +512,9 @@ namespace Pegasus.Library.Internal
                     {
                         
 
-                        if (whole == true)
+                        if (writeReport == true)
                         {
-                            config.WriteLine("Read raw reports into temprary buffer [" + DownloadSize
+                            report.WriteLine("Read raw reports into temprary buffer [" + DownloadSize
                                 + "] and copy all reports into DownloadBuffer[" + DownloadSize + "].");
                         }
 
@@ -528,16 +525,16 @@ namespace Pegasus.Library.Internal
                             //DownloadCounter should never exceed DownloadSize.
                             if (DownloadCounter > DownloadSize)
                             {
-                                if (whole == true)
+                                if (writeReport == true)
                                 {
-                                    config.WriteLine("Logical Error: DownloadCounter > DownloadSize!");
+                                    report.WriteLine("Logical Error: DownloadCounter > DownloadSize!");
                                 }                                                                    
                             }
 
                             DebugString("Read Raw Report...");                            
-                            if (whole == true)
+                            if (writeReport == true)
                             {
-                                config.Write("Read Raw Report...");                            
+                                report.Write("Read Raw Report...");                            
                             }
                             // The loop stops at the first failed read. Any reports it did not get
                             // are fetched afterwards as missing ones.
@@ -545,16 +542,16 @@ namespace Pegasus.Library.Internal
                             DebugString("Done.\n");
                             if (Successed)
                             {
-                                if (whole == true)
+                                if (writeReport == true)
                                 {
-                                    config.Write("Successed.");
+                                    report.Write("Successed.");
                                 }
                             }
                             else
                             {
-                                if (whole == true)
+                                if (writeReport == true)
                                 {
-                                    config.WriteLine("Failed.");
+                                    report.WriteLine("Failed.");
                                 }
                                 break;
                             }
@@ -563,9 +560,9 @@ namespace Pegasus.Library.Internal
 
                             int Room = DownloadSize - DownloadCounter - BytesRead;
 
-                            if (whole == true)
+                            if (writeReport == true)
                             {
-                                config.WriteLine(" BytesRead=" + BytesRead + ". Copy bytes into DownloadBuffer at position "
+                                report.WriteLine(" BytesRead=" + BytesRead + ". Copy bytes into DownloadBuffer at position "
                                     + DownloadCounter + ". Room left = " + Room);
                             }
 
@@ -583,35 +580,35 @@ namespace Pegasus.Library.Internal
                             RaiseDownloadProgressEvent((DownloadCounter * 100) / DownloadSize);
                         }//while
 
-                        if (whole == true)
+                        if (writeReport == true)
                         {
-                            config.Write("Finished Download. ");                        
+                            report.Write("Finished Download. ");                        
                         }
 
                         if (DownloadCounter == DownloadSize)
                         {
 
-                            if (whole == true)
+                            if (writeReport == true)
                             {
-                                config.WriteLine("All bytes received!\n");
+                                report.WriteLine("All bytes received!\n");
                             }
 
                         }
                         else
                         {
-                            if (whole == true)
+                            if (writeReport == true)
                             {
-                                config.WriteLine("There are missing bytes. Expected Reports:" + DownloadReportCount + " Downloaded:" + (DownloadCounter/InputReportLength) + " Missing Reports:" + ((DownloadSize - DownloadCounter)/InputReportLength) + "\n");
+                                report.WriteLine("There are missing bytes. Expected Reports:" + DownloadReportCount + " Downloaded:" + (DownloadCounter/InputReportLength) + " Missing Reports:" + ((DownloadSize - DownloadCounter)/InputReportLength) + "\n");
                             }
                         }
 
 
-                        if (whole == true)
+                        if (writeReport == true)
                         {
-                            config.WriteLine("");
-                            config.WriteLine("Processing DownloadBuffer.");
-                            config.WriteLine("------------------------------");
-                            config.WriteLine("Extract dowloaded data into DataBuffer[" + 
+                            report.WriteLine("");
+                            report.WriteLine("Processing DownloadBuffer.");
+                            report.WriteLine("------------------------------");
+                            report.WriteLine("Extract dowloaded data into DataBuffer[" + 
                                 (DownloadReportCount * (64 - 2)) + "].");
                         }
 
@@ -669,17 +666,17 @@ namespace Pegasus.Library.Internal
                             Missing.Add(MissingIndex);
 
 
-                        if (whole == true)
+                        if (writeReport == true)
                         {
-                            config.WriteLine("Download Buffer Processed.");
-                            config.WriteLine("Missing Report count:" + Missing.Count);
+                            report.WriteLine("Download Buffer Processed.");
+                            report.WriteLine("Missing Report count:" + Missing.Count);
                         }
 
-                        if (whole == true)
+                        if (writeReport == true)
                         {
-                            config.WriteLine("");
-                            config.WriteLine("Get Missing Reports.");
-                            config.WriteLine("-------------------------------");
+                            report.WriteLine("");
+                            report.WriteLine("Get Missing Reports.");
+                            report.WriteLine("-------------------------------");
                         }
 
                         int Missing_i;
@@ -702,9 +699,9 @@ namespace Pegasus.Library.Internal
                                     (Byte)(MissedReportNumber & 0xFF) };
                             }
 
-                            if (whole == true)
+                            if (writeReport == true)
                             {
-                                config.Write("Get Missing Report: ReportNumber=" + MissedReportNumber + "...");
+                                report.Write("Get Missing Report: ReportNumber=" + MissedReportNumber + "...");
                             }
 
                             // Reports are requested one at a time. Each request waits for its
@@ -740,9 +737,9 @@ namespace Pegasus.Library.Internal
                                     
                                     Array.Copy(retransmited, 3, DataBuffer, (retransmitReportNumber -1) * 62, 62);
                                 }
-                                if (whole == true)
+                                if (writeReport == true)
                                 {
-                                    config.WriteLine("Done.");
+                                    report.WriteLine("Done.");
                                 }
 
                                 // Each recovered report counts as one full raw report toward
@@ -755,9 +752,9 @@ namespace Pegasus.Library.Internal
 
                         }
 
-                        if (whole == true)
+                        if (writeReport == true)
                         {
-                            config.WriteLine("Finished dowload missing reports.");
+                            report.WriteLine("Finished dowload missing reports.");
                         }
                     }
                     finally
@@ -780,9 +777,9 @@ namespace Pegasus.Library.Internal
             {
                 //didn't receive response to the download command
 
-                if (whole == true)
+                if (writeReport == true)
                 {
-                    config.WriteLine("UsbDownloadState != UsbDownloadState.Downloading. raise an exception!");
+                    report.WriteLine("UsbDownloadState != UsbDownloadState.Downloading. raise an exception!");
                 }
 
                 throw new PegasusPenException("Download Error. Pen device didn't respond to Download Command.");
@@ -790,11 +787,11 @@ namespace Pegasus.Library.Internal
 
 
             //all good
-            if (whole == true)
+            if (writeReport == true)
             {
-                config.WriteLine("");
-                config.WriteLine("DataBuffer Dump");
-                config.WriteLine("------------------------------------------------");
+                report.WriteLine("");
+                report.WriteLine("DataBuffer Dump");
+                report.WriteLine("------------------------------------------------");
             }
 
             byte[] oneDataPacket = new byte[62];
@@ -803,17 +800,17 @@ namespace Pegasus.Library.Internal
             {
                 Array.Copy(DataBuffer, j * 62, oneDataPacket, 0, 62);
 
-                if (whole == true)
+                if (writeReport == true)
                 {
-                    config.WriteLine(ByteArrayToHexString(oneDataPacket));
+                    report.WriteLine(ByteArrayToHexString(oneDataPacket));
                 }                
             }
 
-            if (whole == true)
+            if (writeReport == true)
             {
-                config.WriteLine("");
-                config.WriteLine("Create a Notebook object from the DataBuffer");
-                config.WriteLine("------------------------------------------------");
+                report.WriteLine("");
+                report.WriteLine("Create a Notebook object from the DataBuffer");
+                report.WriteLine("------------------------------------------------");
             }
 
             // The notebook is built from DataBuffer, indexed by report number.
