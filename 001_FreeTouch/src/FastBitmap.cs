@@ -57,8 +57,7 @@ namespace FreeTouch
         
         public object Clone()
         {
-            FastBitmap fb = new FastBitmap {InternalBitmap = (Bitmap) this.InternalBitmap.Clone()};
-            return fb;
+            return new FastBitmap {InternalBitmap = (Bitmap) this.InternalBitmap.Clone()};
         }
 
         public int Width
@@ -86,14 +85,14 @@ namespace FreeTouch
                 // Pixels sit in memory as B, G, R, A, so alpha is read from offset 3 and blue from
                 // offset 0. Stride is used for the row step because rows can be padded past width
                 // times bytes per pixel.
-                byte* p = (byte*) ((byte*) (void*) _bitmapData.Scan0 + y*_bitmapData.Stride + x*4);
+                byte* p = (byte*) _bitmapData.Scan0 + y*_bitmapData.Stride + x*4;
                 return Color.FromArgb(*(p + 3), *(p + 2), *(p + 1), *(p + 0));
             }
             else if (_bitmapData.PixelFormat == PixelFormat.Format24bppRgb)
             {
                 // Three bytes per pixel in B, G, R order; no alpha byte, so the colour comes back
                 // fully opaque.
-                byte* p = (byte*) ((byte*) (void*) _bitmapData.Scan0 + y*_bitmapData.Stride + x*3);
+                byte* p = (byte*) _bitmapData.Scan0 + y*_bitmapData.Stride + x*3;
                 return Color.FromArgb(*(p + 2), *(p + 1), *(p + 0));
             }
             // Any other pixel format yields Color.Empty rather than throwing.
@@ -107,7 +106,7 @@ namespace FreeTouch
         {
             if (_bitmapData.PixelFormat == PixelFormat.Format32bppArgb)
             {
-                byte* p = (byte*) ((byte*) (void*) _bitmapData.Scan0 + y*_bitmapData.Stride + x*4);
+                byte* p = (byte*) _bitmapData.Scan0 + y*_bitmapData.Stride + x*4;
                 *p = c.B;
                 *(p + 1) = c.G;
                 *(p + 2) = c.R;
@@ -115,7 +114,7 @@ namespace FreeTouch
             }
             else if (_bitmapData.PixelFormat == PixelFormat.Format24bppRgb)
             {
-                byte* p = (byte*) ((byte*) (void*) _bitmapData.Scan0 + y*_bitmapData.Stride + x*3);
+                byte* p = (byte*) _bitmapData.Scan0 + y*_bitmapData.Stride + x*3;
                 *p = c.B;
                 *(p + 1) = c.G;
                 *(p + 2) = c.R;

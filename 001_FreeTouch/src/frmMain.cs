@@ -631,8 +631,8 @@ namespace FreeTouch
 			{
 				firmVersion = DisconnectText;
 			}
-			AboutBox1 me = new AboutBox1(firmVersion, Properties.Settings.Default.Language);
-			me.ShowDialog();
+			AboutBox1 aboutBox = new AboutBox1(firmVersion, Properties.Settings.Default.Language);
+			aboutBox.ShowDialog();
 		}
 
 		private void toolStripMenuItem1_Click_1(object sender, EventArgs e)
