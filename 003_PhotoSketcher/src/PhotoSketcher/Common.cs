@@ -34,9 +34,9 @@ namespace PhotoSketcher
 
             Pen.LineJoin = LineJoin.Round;
             Pen.Color = PenColor;
-            Pen.Width = (float)PenWidth;
+            Pen.Width = PenWidth;
             
-            EraserPen.Width = (float)(PenWidth*3);
+            EraserPen.Width = PenWidth*3;
             EraserPen.StartCap = LineCap.Square;
             EraserPen.EndCap = LineCap.Square;
 
@@ -112,8 +112,8 @@ namespace PhotoSketcher
             set 
             {
                 penWidth = value;
-                Pen.Width = (float)PenWidth; 
-                EraserPen.Width = (float)(PenWidth * 3);
+                Pen.Width = PenWidth; 
+                EraserPen.Width = PenWidth * 3;
                 if (EraserPen.Width == 1)
                 {
                     MessageBox.Show("PenWidth is 1");
@@ -209,14 +209,14 @@ namespace PhotoSketcher
         private static Color[] ColorPallete = new Color[]
 		{
 			Color.Empty,
-			Color.FromArgb(255, (byte)255, (byte)221, (byte)20),
-			Color.FromArgb(255, (byte)235, (byte)28, (byte)35),
-			Color.FromArgb(255, (byte)169, (byte)215, (byte)39),
-			Color.FromArgb(255, (byte)240, (byte)240, (byte)240),
-			Color.FromArgb(255, (byte)248, (byte)82, (byte)197),
-			Color.FromArgb(255, (byte)13, (byte)62, (byte)204),
-			Color.FromArgb(255, (byte)247, (byte)126, (byte)5),
-			Color.FromArgb(255, (byte)31, (byte)31, (byte)31),
+			Color.FromArgb(255, 255, 221, 20),
+			Color.FromArgb(255, 235, 28, 35),
+			Color.FromArgb(255, 169, 215, 39),
+			Color.FromArgb(255, 240, 240, 240),
+			Color.FromArgb(255, 248, 82, 197),
+			Color.FromArgb(255, 13, 62, 204),
+			Color.FromArgb(255, 247, 126, 5),
+			Color.FromArgb(255, 31, 31, 31),
 		};
 
         #endregion
@@ -330,9 +330,7 @@ namespace PhotoSketcher
 
         public static bool PerformOpenFileDialog()
         {
-            String FileName = null;
-
-            FileName = ShowOpenFileDialog();
+            String FileName = ShowOpenFileDialog();
 
             if(String.IsNullOrEmpty(FileName))
             {
@@ -570,7 +568,7 @@ namespace PhotoSketcher
                             // from the last RecalcZoom. At zoom 0.2 a 5-pixel stroke becomes 25
                             // image pixels. The eraser gets three times that, matching EraserPen
                             // on screen.
-                            pen.Width = (float)stroke.Width / Zoom;
+                            pen.Width = stroke.Width / Zoom;
                             // Ink blends over earlier strokes. The eraser uses SourceCopy, which
                             // writes its transparent colour into the stroke layer, removing
                             // earlier ink there. The photo then shows through when the layers are
@@ -582,7 +580,7 @@ namespace PhotoSketcher
                         }
                         else
                         {
-                            eraser.Width = (float)(stroke.Width / Zoom)*3;
+                            eraser.Width = stroke.Width / Zoom*3;
                             g.CompositingMode = CompositingMode.SourceCopy;
                             g.DrawCurve(eraser, points);
                         }
@@ -654,14 +652,14 @@ namespace PhotoSketcher
                         if (stroke.Eraser == false)
                         {
                             pen.Color = stroke.Color;
-                            pen.Width = (float)stroke.Width / Zoom;
+                            pen.Width = stroke.Width / Zoom;
                             g.CompositingMode = CompositingMode.SourceOver;
 
                             g.DrawCurve(pen, points);
                         }
                         else
                         {
-                            eraser.Width = (float)(stroke.Width / Zoom)*3;
+                            eraser.Width = stroke.Width / Zoom*3;
                             g.CompositingMode = CompositingMode.SourceCopy;
                             g.DrawCurve(eraser, points);
                         }

@@ -179,8 +179,7 @@ namespace PhotoSketcher
             PointF Screen = TransformToScreenF(PenPoint);
 
             PointF Point = new PointF(Screen.X - Left - MainPictureBox.Left, Screen.Y - Top - MainPictureBox.Top);
-            PointF Point2 = new PointF((Point.X / Common.Zoom), (Point.Y / Common.Zoom));
-            return Point2;
+            return new PointF((Point.X / Common.Zoom), (Point.Y / Common.Zoom));
         }
 
         /// <summary>
@@ -1098,8 +1097,7 @@ namespace PhotoSketcher
 
             int Left = AreaWidth;
             int Top = AreaHeight;
-            Rectangle ImageRect = new Rectangle(Left, Top, Width, Height);
-            return ImageRect;
+            return new Rectangle(Left, Top, Width, Height);
         }
 
         public void SetFormState(bool ForceLayerUpdate)

@@ -135,9 +135,7 @@ namespace PhotoSketcher
         /// </summary>
         protected override void WndProc(ref Message m)
         {
-            int Msg = m.Msg;
-
-            if (Msg == WM_NCHITTEST)
+            if (m.Msg == WM_NCHITTEST)
             {
                 // Outside the designer, returning -1 (HTTRANSPARENT) lets mouse input fall through
                 // to the window underneath. The designer always gets normal hit-testing so the

@@ -12,12 +12,12 @@ namespace PhotoSketcher
         static GraphicsPath CalculateControlGraphicsPath(Bitmap bitmap)
         {
             GraphicsPath graphicsPath = new GraphicsPath();
-            int transparentX = 0;
+            int opaqueX = 0;
 
             //扫描每一个像素点，发现某一点非透明则获取该点坐标后开始找繁殖透明点，并作为宽度 再将高度设为1 加入Region
             for (int by = 0; by < bitmap.Height; by++)
             {
-                transparentX = 0;
+                opaqueX = 0;
 
                 for (int bx = 0; bx < bitmap.Width; bx++)
                 {
@@ -25,9 +25,9 @@ namespace PhotoSketcher
 
                     if (pixelColor.A == 255)
                     {
-                        transparentX = bx;
+                        opaqueX = bx;
 
-                        int tx = transparentX;
+                        int tx = opaqueX;
 
                         while (++tx < bitmap.Width)
                         {
@@ -37,7 +37,7 @@ namespace PhotoSketcher
                             }
                         }
 
-                        graphicsPath.AddRectangle(new Rectangle(transparentX, by, tx - transparentX, 1));
+                        graphicsPath.AddRectangle(new Rectangle(opaqueX, by, tx - opaqueX, 1));
                         // tx is a non-opaque pixel or past the row's end, so skipping it with the
                         // loop's ++ loses nothing.
                         bx = tx;
