@@ -145,8 +145,7 @@ namespace RenreNia
 
         private Rectangle getScreenSize()
         {
-            Rectangle workingRectangle = Screen.GetWorkingArea(this);
-            return workingRectangle;
+            return Screen.GetWorkingArea(this);
         }
 
         private void setPictureBoxSize(Size size)
@@ -177,32 +176,32 @@ namespace RenreNia
         {
             switch (step)
             {
-                case 1: pictureBox1.Image = loadImageEN("1");
+                case 1: pictureBox1.Image = loadImage("1");
                     break;
-                case 2: pictureBox1.Image = loadImageEN("2");
+                case 2: pictureBox1.Image = loadImage("2");
                     break;
-                case 3: pictureBox1.Image = loadImageEN("3");
+                case 3: pictureBox1.Image = loadImage("3");
                     break;
-                case 4: pictureBox1.Image = loadImageEN("4");
+                case 4: pictureBox1.Image = loadImage("4");
                     break;
-                case 5: pictureBox1.Image = loadImageEN("5");
+                case 5: pictureBox1.Image = loadImage("5");
                     break;
-                case 6: pictureBox1.Image = loadImageEN("6a");
+                case 6: pictureBox1.Image = loadImage("6a");
                     break;
-                case 7: pictureBox1.Image = loadImageEN("6b");
+                case 7: pictureBox1.Image = loadImage("6b");
                     break;
-                case 8: pictureBox1.Image = loadImageEN("7");
+                case 8: pictureBox1.Image = loadImage("7");
                     break;
-                case 9: pictureBox1.Image = loadImageEN("8");
+                case 9: pictureBox1.Image = loadImage("8");
                     break;
-                case 10: pictureBox1.Image = loadImageEN("9");
+                case 10: pictureBox1.Image = loadImage("9");
                     break;
                 default: break;
 
             }
         }
 
-        private Bitmap loadImageEN(string imageID)
+        private Bitmap loadImage(string imageID)
         {
             Bitmap image = null;
             try
