@@ -206,13 +206,13 @@ namespace PhotoSketcher
             else
             {
                 this.OnMouseLeave(EventArgs.Empty);
-            }
 
-            // A two-state button stays down here; nothing in this class sets it back up, so the
-            // caller must clear DownState.
-            if (!this.Effects.TwoStateButton)
-            {
-                this.DownState = false;
+                // A two-state button stays down here; nothing in this class sets it back up, so
+                // the caller must clear DownState.
+                if (!this.Effects.TwoStateButton)
+                {
+                    this.DownState = false;
+                }
             }
         }
 
