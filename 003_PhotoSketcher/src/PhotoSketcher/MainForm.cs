@@ -1025,8 +1025,8 @@ namespace PhotoSketcher
             Height = NewSize.Height + TotalMarginHeight;
 
             // Centred in the working area.
-            Left = Screen.GetWorkingArea(this).Left + (Screen.GetWorkingArea(this).Width - Width) / 2;
-            Top = Screen.GetWorkingArea(this).Top + (Screen.GetWorkingArea(this).Height - Height) / 2;
+            Left = Area.Left + (Area.Width - Width) / 2;
+            Top = Area.Top + (Area.Height - Height) / 2;
 
             MainPictureBox.Bounds = new Rectangle(DialogMarginWidth, DialogMarginHeight, NewSize.Width, NewSize.Height);
 
